@@ -1,0 +1,35 @@
+using System;
+using System.Threading;
+
+namespace SolleLor.Application.WPF
+{
+    public class SingleInstanceManager : IDisposable
+    {
+        private SingleInstanceManager( Mutex appMutex )
+        {
+            AppMutex = appMutex;
+        }
+        
+        private Mutex AppMutex { get; }
+
+        /// <summary>
+        /// A zero timeout means no waiting. Null is returned when another process holds the mutex.
+        /// The caller must keep the instance and dispose it to give up ownership.
+        /// </summary>
+        public static SingleInstanceManager GetInstance(string appName, Guid appGuid)
+        {
+            var appMutex = new Mutex( false, $"{appName}:{appGuid.ToString()}" );
+
+            return appMutex.WaitOne(TimeSpan.Zero)
+                ? new SingleInstanceManager( appMutex )
+                : null;
+        }
+
+        public void Dispose()
+        {
+            // A mutex must be released on the thread that acquired it.
+            AppMutex.ReleaseMutex();
+            AppMutex.Dispose();
+        }
+    }
+}

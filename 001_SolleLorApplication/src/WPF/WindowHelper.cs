@@ -1,0 +1,18 @@
+using System;
+using System.Windows;
+
+namespace SolleLor.Application.WPF
+{
+    internal static class WindowHelper
+    {
+        /// <summary>
+        /// Needs a public parameterless constructor; GetConstructor returns null otherwise.
+        /// </summary>
+        public static Window GetWindowInstance(Type windowType)
+        {
+            var ctor = windowType.GetConstructor(new Type[] { });
+            Window result = (Window)ctor.Invoke(new object[] { });
+            return result;
+        }
+    }
+}
