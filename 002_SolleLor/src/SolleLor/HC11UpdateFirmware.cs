@@ -34,6 +34,12 @@ namespace SolleLor
         InstalledSuccessfully,
         FailedToInstall,
         Verified,
-        FailedToVerify
+        FailedToVerify,
+        Start,
+        Succeeded,
+        InstalledNewerVersion,
+        Failed,
+        RejectedNewerVersion,
+        Cancelled
     }
 }

@@ -9,6 +9,11 @@ namespace SolleLor
         RunProcess,
         SoftwareVerified,
         ProcessFailed,
-        VerificationError
+        VerificationError,
+        Start,
+        DownloadSucceeded,
+        Succeeded,
+        Failed,
+        DownloadFailed
     }
 }
