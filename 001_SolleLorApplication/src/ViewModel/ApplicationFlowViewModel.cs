@@ -678,12 +678,12 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
 
     private object GetRegistrationPage(bool resetViewModel)
     {
-        // Only Default, Mirovan and Syranex have a registration page. Any other vendor throws
+        // Only Torlafen, DrariLio and Syranex have a registration page. Any other vendor throws
         // when the Register page is reached.
         switch (Oem)
         {
-            case Vendor.Default:
-            case Vendor.Mirovan:
+            case Vendor.Torlafen:
+            case Vendor.DrariLio:
                 //only change if the manifest was freshly reloaded
                 if (GenericRegister == null || resetViewModel)
                 {

@@ -6,14 +6,6 @@ using System.Windows.Input;
 
 namespace SolleLor.Application.WPF.Views.PrinterInstall
 {
-    /// <summary>
-    /// Link is the first member, so InstallType holds Link until a choice is made.
-    /// </summary>
-    public enum PrinterInstallType
-    {
-        Link,
-        Syranex
-    }
     public class SelectPrinterInstallationVM : ViewModelBase
     {
         public SelectPrinterInstallationVM(INavigatePages pages, ITrace trace)

@@ -145,7 +145,7 @@ namespace SolleLor.Application.WPF.Views.SelectPages
                 throw new InvalidOperationException("Selected Printer cannot be confirmed if it is null");
             }
             Trace.Info($"Printer selection confirmed. [Model: {SelectedPrinter}]");
-            PageNavigator.NextPage(callOnNavigate: false);
+            PageNavigator.NextPage(false);
         }
 
         public bool IsSinglePrinter => PrinterSelection.Count() == 1;
