@@ -1,6 +1,7 @@
 // Stand-in for the maker's Zoho form library (Torlafen.Zoho): the Zoho Creator applications and forms the program sends records to.
-// No address is built in: the program sets each application's Address from a setting.
+// No address is built in: it comes from the appSettings entry ZohoRegistrationAddress of the program's configuration.
 using System;
+using System.Configuration;
 
 namespace Torlafen.Zoho
 {
@@ -19,7 +20,8 @@ namespace Torlafen.Zoho
         /// <summary>
         /// Base address of the application's forms, for example http://127.0.0.1:8000/product-registrations/.
         /// </summary>
-        public Uri Address { get; set; }
+        public Uri Address { get; set; } =
+            Uri.TryCreate(ConfigurationManager.AppSettings["ZohoRegistrationAddress"], UriKind.Absolute, out var address) ? address : null;
 
         public ZohoForm RegistrationDetailsForm { get; }
     }
