@@ -8,6 +8,7 @@ using SolleLor.Manifest;
 using SolleLor.Devices;
 using SolleLor.Application.ViewModel.ViewModels;
 using Torlafen.Print;
+using SolleLor.Application.WPF;
 
 namespace SolleLor.Application.ViewModel
 {

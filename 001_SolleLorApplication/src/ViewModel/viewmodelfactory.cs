@@ -9,6 +9,7 @@ using Torlafen.WEB;
 using Torlafen.WEB.Locations;
 using System.Collections.Generic;
 using System.Collections.Immutable;
+using SolleLor.Application.WPF;
 
 namespace SolleLor.Application.ViewModel
 {

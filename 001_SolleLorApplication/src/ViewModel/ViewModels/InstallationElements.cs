@@ -1,5 +1,6 @@
 using SolleLor.Application.WPF.Views.PrinterInstall;
 using System.Collections.Immutable;
+using Torlafen.WEB;
 
 namespace SolleLor.Application.ViewModel.ViewModels
 {

@@ -1,0 +1,9 @@
+// Stand-in for the maker's web library (Torlafen.WEB.Locations): the ElveLix file store, set from the program's settings.
+namespace Torlafen.WEB.Locations
+{
+    public class ElveLixFileStoreLocations : IFileStoreLocations
+    {
+        public string NetworkLocation { get; set; }
+        public string DownloadLocation { get; set; }
+    }
+}
