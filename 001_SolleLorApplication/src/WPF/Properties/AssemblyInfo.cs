@@ -1,9 +1,8 @@
 using System.Resources;
-using System.Windows;
-
-// Default styles of the lookless controls come from Themes/Generic.xaml in this assembly; there
-// are no per-theme dictionaries.
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 // Strings.resx holds the English texts, so English is offered in the language list.
 [assembly: NeutralResourcesLanguage("en")]
+
+// No [assembly: ThemeInfo]: Mono's ResourceManager reads every assembly attribute and cannot load
+// PresentationFramework, so Strings would fail under the tests. App.xaml merges Themes/Generic.xaml
+// instead, and its styles apply to the controls as implicit styles.
