@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Torlafen.WEB;
 
 namespace SolleLor.Application.WPF
 {
