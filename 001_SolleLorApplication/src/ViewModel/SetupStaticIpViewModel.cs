@@ -169,7 +169,7 @@ namespace SolleLor.Application.ViewModel
 
                 var result = await Device.SetPrinterToStaticIpAsync(ip, mask, gateway, progress, CancelSource.Token);
                 // On failure the user returns to the edit page to correct the settings.
-                Page = result ? StaticInstallerPages.PrinterSetToStatic : StaticInstallerPages.EditConfiguration;
+                Page = result ? StaticInstallerPages.ReadyToInstall : StaticInstallerPages.EditConfiguration;
 
                 // Re-read from Device after both success and failure, so the view shows what the
                 // printer now reports.

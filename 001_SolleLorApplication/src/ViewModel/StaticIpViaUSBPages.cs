@@ -11,6 +11,7 @@ namespace SolleLor.Application.ViewModel
         ReadyToInstall,
         Installing,
         InstalledSuccessfully,
-        InstallFailed
+        InstallFailed,
+        InstalledMissingPrintQueue
     }
 }

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using Torlafen.Common.Logging;
 using Torlafen.Common.UI.WPF.Command;
 using Torlafen.Common.UI.WPF.Command.Generic;
+using SolleLor.Application.WPF;
 using SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages;
 using Torlafen.Print.Modules;
 using Torlafen.Print.PrinterDefinitions;
@@ -71,8 +72,8 @@ namespace SolleLor.Application.ViewModel
             // mode starts on the page that offers the switch.
             Page = 
                 device.DhcpMode is DhcpModes.Dynamic
-                    ? DynamicIpPages.AlreadyDynamicPage
-                    : DynamicIpPages.SetDynamicPage;
+                    ? DynamicIpPages.ReadyToInstall
+                    : DynamicIpPages.CurrentStatic;
 
             InstallDynamicIpPrinterCommand = new RelayCommand(
                 _ => OnInstallerRequest(InstallerRequestOptions.StartInstall),

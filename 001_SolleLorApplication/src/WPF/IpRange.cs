@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages;
 
 namespace SolleLor.Application.WPF
 {

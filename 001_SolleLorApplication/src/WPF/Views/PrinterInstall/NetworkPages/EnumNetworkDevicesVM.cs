@@ -86,10 +86,10 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 });
 
             this.SelectDifferentTypeCommand = new RelayCommand(
-                execute: (obj) => this.Navigator.PreviousPage(showsWarning: false));
+                execute: (obj) => this.Navigator.PreviousPage(false));
 
             this.ContinueCommand = new RelayCommand(
-                execute: (obj) => navigator.NextPage(showsWarning: false),
+                execute: (obj) => navigator.NextPage(false),
                 canExecute: (obj) => !this.IsScanning);
         }
 

@@ -39,7 +39,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
             RefreshPolling = new PollingTimer("Install USB Refresh", RefreshPrinters, 1000);
             // Polling is stopped before leaving the page so refreshes do not keep running behind
             // another page. The command is only offered for models with Ethernet.
-            SelectDifferentTypeCommand = new RelayCommand(_ => { StopPolling(); Navigator.PreviousPage(); }, _ => info.HasEthernet);
+            SelectDifferentTypeCommand = new RelayCommand(_ => { StopPolling(); Navigator.PreviousPage(false); }, _ => info.HasEthernet);
             // Acknowledging only makes sense while no printer is online, and only once.
             AcknowledgeOfflineCommand = new RelayCommand(_ => AcknowledgeOffline(), _ => !OfflinePrintersAcknowledged && InstallStatus != UsbPrinterInstallsStatus.AnyOnline);
             FinishUsbInstallCommand = new RelayCommand(_ => FinishUsbInstall(), _ => CanFinishInstallation);
@@ -50,7 +50,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
         private INavigatePages Navigator { get; }
         private IPrinterCollection Printers { get; }
         private PollingTimer RefreshPolling { get; }
-        private Common.Logging.ITrace Trace { get; }
+        private Torlafen.Common.Logging.ITrace Trace { get; }
         public ICommand AcknowledgeOfflineCommand { get; }
         public ICommand FinishUsbInstallCommand { get; }
 
@@ -115,7 +115,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
         private void FinishUsbInstall()
         {
             StopPolling();
-            Navigator.NextPage();
+            Navigator.NextPage(false);
         }
 
         /// <summary>
