@@ -99,12 +99,16 @@ namespace Torlafen.Print.Printers
             }
         }
 
+        /// <summary>
+        /// Compares the serial numbers as last read, so a printer that has moved away still compares with
+        /// itself at its new address.
+        /// </summary>
         public async Task<bool> PhysicalPrinterEquals(ITorlafenPrinter other)
         {
             try
             {
-                var serialNumber = await DeviceInfo.GetDeviceSerialNumber(true);
-                return serialNumber != null && serialNumber == await other.DeviceInfo.GetDeviceSerialNumber(true);
+                var serialNumber = await DeviceInfo.GetDeviceSerialNumber(false);
+                return serialNumber != null && serialNumber == await other.DeviceInfo.GetDeviceSerialNumber(false);
             }
             catch (PrinterException)
             {
