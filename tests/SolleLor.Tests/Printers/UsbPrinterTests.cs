@@ -41,6 +41,7 @@ namespace SolleLor.Tests.Printers
             StandInDevices.Remove(device);
             await WaitUntil(() => list.InstalledPrinters.Count == 0);
             Assert.Equal(UsbPrinterInstallsStatus.NoneFound, list.InstallStatus);
+            list.NetworkDiscoveryEnumCommand.Execute(null);
         }
 
         [Fact]
