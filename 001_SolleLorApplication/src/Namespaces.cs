@@ -13,3 +13,17 @@ namespace SolleLor.Application.WPF.Views.PrinterComponentOptions
     {
     }
 }
+
+namespace SolleLor.Application.ViewModel.Models
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace SolleLor.Application.WPF.Views.Installation
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -39,7 +39,7 @@ namespace SolleLor.Tests.Install
                 {
                     Directory.SetCurrentDirectory(options.TargetFilepath);
                     var configuration = await OfflineInstallerConfiguration.TryLoadAsync();
-                    Assert.True(File.Exists("SolleLor.Application.dll"));
+                    Assert.True(File.Exists("SolleLor.Application.exe"));
 
                     var store = new FileStore(new TorlafenFileStoreLocations { NetworkLocation = configuration.RelativePath }, new NullTracer(), FileStoreTransferMode.Local);
                     Assert.NotNull(new ManifestFileParser().ParseManifest(await store.GetManifestFileObject().ReceiveInLocalDirectoryAsync()));

@@ -3,6 +3,7 @@ using Torlafen.Common.UI.WPF;
 using Torlafen.Common.UI.WPF.Command;
 using SolleLor.Application.ViewModel.ViewModels;
 using SolleLor.Application.WPF.Views.Navigation;
+using Torlafen.WEB;
 using System;
 using System.Diagnostics;
 using System.Threading;

@@ -167,7 +167,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
 
             TorlafenRegistrationBuilder.CancelSerialNumberPollingCommand.Execute(null);
 
-            PageNavigator.NextPage(callOnNavigate: false);
+            PageNavigator.NextPage(false);
         }
 
         private async Task<bool> StartBuilding(object obj)
@@ -215,7 +215,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
             else
             {
                 Trace.Info($"Registration submitted successfully. Continuing to final page.");
-                PageNavigator.NextPage(callOnNavigate: false);
+                PageNavigator.NextPage(false);
             }
 
             return SuccessfulAttempt;

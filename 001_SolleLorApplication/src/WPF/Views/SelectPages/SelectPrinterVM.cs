@@ -4,6 +4,7 @@ using Torlafen.Common.Logging;
 using SolleLor.Application.WPF.Properties;
 using SolleLor.Application.WPF.Views.CreateOfflineInstaller;
 using SolleLor.Application.WPF.Views.Navigation;
+using Torlafen.WEB;
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
