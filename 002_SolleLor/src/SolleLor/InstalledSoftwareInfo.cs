@@ -18,8 +18,18 @@ namespace SolleLor
 
         public string DisplayName { get; }
 
-        /// <summary>The install folder, or null when the program is not installed.</summary>
-        public string InstallationPath => FindEntryValue("InstallLocation");
+        /// <summary>
+        /// The program to start: the executable its uninstall entry shows as its icon, else its install folder;
+        /// null when the program is not installed.
+        /// </summary>
+        public string InstallationPath
+        {
+            get
+            {
+                var icon = FindEntryValue("DisplayIcon")?.Split(',')[0].Trim().Trim('"');
+                return icon != null && icon.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) ? icon : FindEntryValue("InstallLocation");
+            }
+        }
 
         /// <summary>The installed version, or null when the program is not installed.</summary>
         public Version GetInstalledVersion() =>

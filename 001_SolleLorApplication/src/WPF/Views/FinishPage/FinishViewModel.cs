@@ -186,6 +186,21 @@ namespace SolleLor.Application.WPF.Views.FinishPage
           return true;
         case SoftwareTitle.PrinterUtility:
           return false;
+        case SoftwareTitle.VendorUnisoftwareWinPCS:
+        case SoftwareTitle.VendorSyranexDocLOC:
+        case SoftwareTitle.VendorHTMediaLOC:
+        case SoftwareTitle.PrintNodeRx:
+        case SoftwareTitle.TorlafenCareConfig:
+        case SoftwareTitle.GenuineConsumables:
+        case SoftwareTitle.TroubleshootingTool:
+          return true;
+        case SoftwareTitle.PerformanceFirmwareUpdater:
+        case SoftwareTitle.VendorIzarusRemoteUpdater:
+        case SoftwareTitle.VendorFenermoFirmwareUpdater:
+        case SoftwareTitle.VendorRayzUpdater:
+        case SoftwareTitle.PrintNodeRxMonitor:
+        case SoftwareTitle.TorlafenCareMonitor:
+          return false;
         default:
           throw new ArgumentOutOfRangeException(nameof(title), title, null);
       }

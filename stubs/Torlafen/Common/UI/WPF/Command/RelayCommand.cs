@@ -1,10 +1,62 @@
 // Stand-in for the maker's WPF helper library (Torlafen.Common.UI.WPF.Command): commands for view models.
 using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Input;
 
 namespace Torlafen.Common.UI.WPF.Command
 {
-    public class RelayCommand : ICommand, IRaiseCanExecuteChanged
+    /// <summary>
+    /// Tells its listeners when CanExecute may have changed: when the view model says so, and, while WPF runs,
+    /// whenever WPF's CommandManager suggests a requery (after user input).
+    /// </summary>
+    public abstract class CommandBase : ICommand, IRaiseCanExecuteChanged
+    {
+        private EventHandler _canExecuteChanged;
+
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                _canExecuteChanged += value;
+                if (IsWpfLoaded)
+                {
+                    Requery(value, true);
+                }
+            }
+            remove
+            {
+                _canExecuteChanged -= value;
+                if (IsWpfLoaded)
+                {
+                    Requery(value, false);
+                }
+            }
+        }
+
+        public abstract bool CanExecute(object parameter);
+
+        public abstract void Execute(object parameter);
+
+        public void RaiseCanExecuteChanged() => _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+
+        private static bool IsWpfLoaded => AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "PresentationCore");
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Requery(EventHandler handler, bool subscribe)
+        {
+            if (subscribe)
+            {
+                CommandManager.RequerySuggested += handler;
+            }
+            else
+            {
+                CommandManager.RequerySuggested -= handler;
+            }
+        }
+    }
+
+    public class RelayCommand : CommandBase
     {
         private readonly Action<object> _execute;
         private readonly Predicate<object> _canExecute;
@@ -15,13 +67,9 @@ namespace Torlafen.Common.UI.WPF.Command
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public override bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
 
-        public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
-
-        public void Execute(object parameter) => _execute(parameter);
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        public override void Execute(object parameter) => _execute(parameter);
     }
 
     /// <summary>A command that runs asynchronously.</summary>

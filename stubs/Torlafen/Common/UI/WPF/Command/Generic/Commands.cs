@@ -5,7 +5,7 @@ using System.Windows.Input;
 
 namespace Torlafen.Common.UI.WPF.Command.Generic
 {
-    public class RelayCommand<T> : ICommand, IRaiseCanExecuteChanged
+    public class RelayCommand<T> : CommandBase
     {
         private readonly Action<T> _execute;
         private readonly Predicate<T> _canExecute;
@@ -16,17 +16,13 @@ namespace Torlafen.Common.UI.WPF.Command.Generic
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public override bool CanExecute(object parameter) => _canExecute?.Invoke((T)parameter) ?? true;
 
-        public bool CanExecute(object parameter) => _canExecute?.Invoke((T)parameter) ?? true;
-
-        public void Execute(object parameter) => _execute((T)parameter);
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        public override void Execute(object parameter) => _execute((T)parameter);
     }
 
     /// <summary>Runs an asynchronous delegate; it cannot run again while a run is under way.</summary>
-    public class AsyncCommand<TParameter, TResult> : IAsyncCommand
+    public class AsyncCommand<TParameter, TResult> : CommandBase, IAsyncCommand
     {
         private readonly Func<TParameter, Task<TResult>> _execute;
         private readonly Predicate<TParameter> _canExecute;
@@ -38,11 +34,9 @@ namespace Torlafen.Common.UI.WPF.Command.Generic
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        public override bool CanExecute(object parameter) => !_isExecuting && (_canExecute?.Invoke((TParameter)parameter) ?? true);
 
-        public bool CanExecute(object parameter) => !_isExecuting && (_canExecute?.Invoke((TParameter)parameter) ?? true);
-
-        public async void Execute(object parameter) => await ExecuteAsync((TParameter)parameter);
+        public override async void Execute(object parameter) => await ExecuteAsync((TParameter)parameter);
 
         public async Task<TResult> ExecuteAsync(TParameter parameter)
         {
@@ -58,7 +52,5 @@ namespace Torlafen.Common.UI.WPF.Command.Generic
                 RaiseCanExecuteChanged();
             }
         }
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }
