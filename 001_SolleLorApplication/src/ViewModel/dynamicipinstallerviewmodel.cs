@@ -71,7 +71,7 @@ namespace SolleLor.Application.ViewModel
             // A printer already in dynamic mode goes straight to the page that says so. Any other
             // mode starts on the page that offers the switch.
             Page = 
-                device.DhcpMode is DhcpModes.Dynamic
+                device.DhcpMode is DhcpModes.Dynamic or DhcpModes.MdnsDhcp
                     ? DynamicIpPages.ReadyToInstall
                     : DynamicIpPages.CurrentStatic;
 

@@ -16,8 +16,12 @@ namespace SolleLor.Tests.Printers
     [Collection(PrinterDevices.Name)]
     public class NetworkInstallTests
     {
-        private static async Task<DiscoveredNetworkDeviceViewModel> DiscoverAsync(int last) =>
-            (await ScanAsync($"127.0.0.{last}")).DiscoveredDevices.Single();
+        private static async Task<DiscoveredNetworkDeviceViewModel> DiscoverAsync(int last)
+        {
+            var page = await ScanAsync($"127.0.0.{last}");
+            await WaitUntil(() => page.DiscoveredDevices.Count > 0);
+            return page.DiscoveredDevices.Single();
+        }
 
         private static Task<bool> Run(System.Windows.Input.ICommand command) =>
             Task.Run(() => ((AsyncCommand<object, bool>)command).ExecuteAsync(null));

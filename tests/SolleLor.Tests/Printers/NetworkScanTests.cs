@@ -22,6 +22,8 @@ namespace SolleLor.Tests.Printers
             var page = await ScanAsync("127.0.0.1-20");
 
             Assert.Equal(20, page.ScanningTotalIps);
+            // A found printer is added by a callback the sweep does not wait for.
+            await WaitUntil(() => page.DiscoveredDevices.Count >= 2);
             Assert.Equal(new[] { "127.0.0.2", "127.0.0.3" }, page.DiscoveredDevices.Select(d => d.IpAddress.ToString()).OrderBy(ip => ip));
             Assert.True(page.FoundPrinters);
             Assert.Equal("SLIDE2", page.DiscoveredDevices.Single(d => d.SerialNumber == "4101000002").DeviceName);

@@ -166,9 +166,9 @@ namespace SolleLor.Application.WPF.Views.InstallPages
       }
       finally
       {
+        Installing = false;
         RetryCommand.RaiseCanExecuteChanged();
         CancelCommand.RaiseCanExecuteChanged();
-        Installing = false;
       }
     }
 

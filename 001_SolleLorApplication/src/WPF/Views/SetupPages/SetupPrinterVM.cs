@@ -78,6 +78,8 @@ namespace SolleLor.Application.WPF.Views.SetupPages
                 PrinterModel.Catalyst => "vendor.example/CatalystDownloads",
                 PrinterModel.LPM => "vendor.example/CassetteDownloads",
                 PrinterModel.SignatureSeries => "vendor.example/CassetteDownloads",
+                PrinterModel.SignatureCassette or PrinterModel.SignatureCassetteEVO => "vendor.example/CassetteDownloads",
+                PrinterModel.SignatureSlide or PrinterModel.SignatureSlideEVO => "vendor.example/SlidePrinterDownloads",
                 PrinterModel.DiscPublisher_SR600 => "vendor.example/SlidePrinterDownloads",
                 PrinterModel.SignatureSeries_SR600 => "vendor.example/SlidePrinterDownloads",
                 PrinterModel.Trieste => "vendor.example/EddieDownloads",

@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Input;
 
 namespace Torlafen.Common.UI.WPF.Command
@@ -12,6 +13,7 @@ namespace Torlafen.Common.UI.WPF.Command
     /// </summary>
     public abstract class CommandBase : ICommand, IRaiseCanExecuteChanged
     {
+        private readonly SynchronizationContext _context = SynchronizationContext.Current;
         private EventHandler _canExecuteChanged;
 
         public event EventHandler CanExecuteChanged
@@ -38,7 +40,17 @@ namespace Torlafen.Common.UI.WPF.Command
 
         public abstract void Execute(object parameter);
 
-        public void RaiseCanExecuteChanged() => _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+        /// <summary>Raised on the context of the thread that made the command (the UI thread), whatever thread calls it.</summary>
+        public void RaiseCanExecuteChanged()
+        {
+            if (_context != null && _context != SynchronizationContext.Current)
+            {
+                _context.Post(_ => _canExecuteChanged?.Invoke(this, EventArgs.Empty), null);
+                return;
+            }
+
+            _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         private static bool IsWpfLoaded => AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "PresentationCore");
 
