@@ -395,8 +395,8 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 case InstallerPage.Setup:
                     return InstallerPage.Select;
                 case InstallerPage.Choose:
-                    // Syranex came to Choose straight from Select, so going back returns there.
-                    return Oem == Vendor.Syranex ? InstallerPage.Select : InstallerPage.Setup;
+                    // Syranex and PrivateLabel came to Choose straight from Select, so going back returns there.
+                    return Oem == Vendor.Syranex || Oem == Vendor.PrivateLabel ? InstallerPage.Select : InstallerPage.Setup;
                 case InstallerPage.PTCreateLicense:
                     return InstallerPage.Choose;
                 case InstallerPage.InstallDriver:
