@@ -16,7 +16,7 @@ namespace SolleLor.Tests.Flow
         private const string Uninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
 
         /// <summary>
-        /// Installed: the quality tool (offered for launch), PS4Tool (never offered); ScaleTool is not installed.
+        /// Installed: the quality tool (offered for launch), the firmware updater (never offered); ScaleTool is not installed.
         /// The PowerTouch pair: EasyPrint and PowerTouchCreate9200 each installed, not installed, or (null) not in the manifest.
         /// </summary>
         [Theory]
@@ -46,7 +46,7 @@ namespace SolleLor.Tests.Flow
 
             try
             {
-                var titles = new List<IInstallationInfo> { Title(SoftwareTitle.PrintQualityTool, true), Title(SoftwareTitle.PS4Tool, true), Title(SoftwareTitle.ScaleTool, false) };
+                var titles = new List<IInstallationInfo> { Title(SoftwareTitle.PrintQualityTool, true), Title(SoftwareTitle.PerformanceFirmwareUpdater, true), Title(SoftwareTitle.ScaleTool, false) };
                 if (easyPrint.HasValue)
                 {
                     titles.Add(Title(SoftwareTitle.EasyPrint, easyPrint.Value));
@@ -77,7 +77,7 @@ namespace SolleLor.Tests.Flow
         [Fact]
         public void A_title_the_finish_page_does_not_list_cannot_be_offered()
         {
-            Assert.Throws<ArgumentOutOfRangeException>(() => FinishViewModel.ShouldLaunch(SoftwareTitle.PerformanceFirmwareUpdater));
+            Assert.Throws<ArgumentOutOfRangeException>(() => FinishViewModel.ShouldLaunch(SoftwareTitle.SnmpPtCreate));
         }
     }
 }

@@ -82,8 +82,6 @@ namespace SolleLor.Application.WPF.Views.SetupPages
                 PrinterModel.SignatureSlide or PrinterModel.SignatureSlideEVO => "vendor.example/SlidePrinterDownloads",
                 PrinterModel.DiscPublisher_SR600 => "vendor.example/SlidePrinterDownloads",
                 PrinterModel.SignatureSeries_SR600 => "vendor.example/SlidePrinterDownloads",
-                PrinterModel.SignatureCassette or PrinterModel.SignatureCassetteEVO => "vendor.example/CassetteDownloads",
-                PrinterModel.SignatureSlide or PrinterModel.SignatureSlideEVO => "vendor.example/SlidePrinterDownloads",
                 PrinterModel.Trieste => "vendor.example/EddieDownloads",
                 PrinterModel.Panama => "vendor.example/ip60downloads",
                 PrinterModel.LX500 => "vendor.example/lx500downloads",
