@@ -11,20 +11,16 @@ namespace Torlafen.Print
     /// <summary>One Windows print queue.</summary>
     public class PrintQueueInfo
     {
-        internal PrintQueueInfo(string queueName, string portAddress, string driverName, uint attributes)
+        internal PrintQueueInfo(string queueName, string portAddress, uint attributes)
         {
             QueueName = queueName;
             PortAddress = portAddress;
-            DriverName = driverName;
             Attributes = attributes;
         }
 
         public string QueueName { get; }
         internal string PortAddress { get; }
-        internal string DriverName { get; }
         internal uint Attributes { get; set; }
-
-        public override string ToString() => QueueName;
     }
 
     /// <summary>A print queue that belongs to a printer.</summary>

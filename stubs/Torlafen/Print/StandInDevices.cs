@@ -18,8 +18,6 @@ namespace Torlafen.Print
     {
         private string _description = "";
 
-        /// <summary>The model's code name (a PrinterModel member name).</summary>
-        public string CodeName { get; set; }
         public int Vid { get; set; }
         public int Pid { get; set; }
         public bool Usb { get; set; }
@@ -55,8 +53,6 @@ namespace Torlafen.Print
         internal static event EventHandler DescriptionChanged;
 
         internal IPAddress Address => IPAddress.TryParse(IpAddress ?? "", out var ip) ? ip : null;
-
-        public override string ToString() => $"{CodeName} {SerialNumber} ({IpAddress})";
     }
 
     /// <summary>A model's registration: its USB/network identity and its driver.</summary>
@@ -75,7 +71,7 @@ namespace Torlafen.Print
     /// </summary>
     public static class StandInDevices
     {
-        public const string EnvironmentVariable = "TORLAFEN_DEVICES";
+        private const string EnvironmentVariable = "TORLAFEN_DEVICES";
 
         private static readonly object Sync = new object();
         private static readonly List<StandInDevice> Devices = new List<StandInDevice>();
@@ -95,21 +91,6 @@ namespace Torlafen.Print
             public string Driver { get; set; }
             public string Version { get; set; }
             public string Directory { get; set; }
-        }
-
-        /// <summary>Adds the registrations, drivers and devices listed in a JSON file.</summary>
-        public static void Load(string path)
-        {
-            var data = JsonConvert.DeserializeObject<DataFile>(File.ReadAllText(path));
-            lock (Sync)
-            {
-                _loaded = true;
-            }
-
-            data.Registrations.ForEach(AddRegistration);
-            data.DriverStore.ForEach(d => PrintSystem.AddDriverStoreEntry(d.Driver, Version.Parse(d.Version), d.Directory));
-            data.InstalledDrivers.ForEach(d => PrintSystem.SetInstalledDriver(d.Driver, Version.Parse(d.Version)));
-            data.Devices.ForEach(Add);
         }
 
         /// <summary>Forgets every device, registration, print queue and driver, including those of the file.</summary>
@@ -137,7 +118,7 @@ namespace Torlafen.Print
             if (!string.IsNullOrEmpty(device.PrintQueue))
             {
                 var port = device.Usb ? "USB" + device.SerialNumber : device.IpAddress;
-                PrintSystem.AddQueue(device.PrintQueue, port, RegistrationFor(device.CodeName)?.Driver);
+                PrintSystem.AddQueue(device.PrintQueue, port);
             }
         }
 
@@ -204,10 +185,15 @@ namespace Torlafen.Print
                 _loaded = true;
             }
 
+            // Adds the registrations, drivers and devices listed in the file.
             var path = Environment.GetEnvironmentVariable(EnvironmentVariable);
             if (!string.IsNullOrEmpty(path))
             {
-                Load(path);
+                var data = JsonConvert.DeserializeObject<DataFile>(File.ReadAllText(path));
+                data.Registrations.ForEach(AddRegistration);
+                data.DriverStore.ForEach(d => PrintSystem.AddDriverStoreEntry(d.Driver, Version.Parse(d.Version), d.Directory));
+                data.InstalledDrivers.ForEach(d => PrintSystem.SetInstalledDriver(d.Driver, Version.Parse(d.Version)));
+                data.Devices.ForEach(Add);
             }
         }
     }

@@ -20,7 +20,7 @@ namespace Torlafen.Zoho
         /// <summary>
         /// Base address of the application's forms, for example http://127.0.0.1:8000/product-registrations/.
         /// </summary>
-        public Uri Address { get; set; } =
+        public Uri Address { get; } =
             Uri.TryCreate(ConfigurationManager.AppSettings["ZohoRegistrationAddress"], UriKind.Absolute, out var address) ? address : null;
 
         public ZohoForm RegistrationDetailsForm { get; }

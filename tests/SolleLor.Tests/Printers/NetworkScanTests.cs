@@ -17,7 +17,7 @@ namespace SolleLor.Tests.Printers
             Slide(3);
             Slide(5).Online = false;
             Slide(40);
-            StandInDevices.Add(new StandInDevice { CodeName = "LX500", Vid = Vid, Pid = 4200, Network = true, IpAddress = "127.0.0.4", SerialNumber = "4200000004" });
+            StandInDevices.Add(new StandInDevice { Vid = Vid, Pid = 4200, Network = true, IpAddress = "127.0.0.4", SerialNumber = "4200000004" });
 
             var page = await ScanAsync("127.0.0.1-20");
 

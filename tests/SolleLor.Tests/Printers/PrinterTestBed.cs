@@ -49,7 +49,7 @@ namespace SolleLor.Tests.Printers
         {
             var device = new StandInDevice
             {
-                CodeName = "SignatureSlideEVO", Vid = Vid, Pid = SlidePid, Network = true, Usb = usb,
+                Vid = Vid, Pid = SlidePid, Network = true, Usb = usb,
                 IpAddress = $"127.0.0.{last}", SubnetMask = "255.255.255.0", Gateway = "127.0.0.1", DhcpMode = mode,
                 HostName = $"SLIDE{last}", SerialNumber = $"41010000{last:00}", MacAddress = $"02:00:00:00:00:{last:X2}",
                 Status = usb ? SystemStatus.Ready : SystemStatus.IDLE, PrintQueue = usb ? $"Slide {last}" : null

@@ -41,8 +41,6 @@ namespace Torlafen.Print.Registration
         public Task<ITorlafenPrinter> ConstructPrinterAsync(TcpPrinterAPI connection, PrintQueueInstance printQueue, ITrace trace) =>
             Task.FromResult<ITorlafenPrinter>(new StandInNetworkPrinter(this, connection, printQueue, trace));
 
-        public override string ToString() => CodeName;
-
         internal bool Matches(int vid, int pid) => _vid == vid && _pid == pid;
 
         internal ITorlafenPrinter ConstructUsbPrinter(StandInDevice device, PrintQueueCollection queues, ITrace trace)

@@ -21,11 +21,11 @@ namespace Torlafen.SystemPrinter.Windows
         private static readonly Dictionary<string, Version> InstalledDrivers = new Dictionary<string, Version>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>Adds a print queue printing to a port (an address, a host name or a USB port).</summary>
-        public static void AddQueue(string name, string portAddress, string driverName)
+        public static void AddQueue(string name, string portAddress)
         {
             lock (Sync)
             {
-                Queues.Add(new PrintQueueInfo(name, portAddress, driverName, LocalQueue));
+                Queues.Add(new PrintQueueInfo(name, portAddress, LocalQueue));
             }
         }
 

@@ -68,20 +68,11 @@ namespace Torlafen.Common.UI.WPF.Command
         }
     }
 
-    public class RelayCommand : CommandBase
+    public class RelayCommand : Generic.RelayCommand<object>
     {
-        private readonly Action<object> _execute;
-        private readonly Predicate<object> _canExecute;
-
-        public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
+        public RelayCommand(Action<object> execute, Predicate<object> canExecute = null) : base(execute, canExecute)
         {
-            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
-
-        public override bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
-
-        public override void Execute(object parameter) => _execute(parameter);
     }
 
     /// <summary>A command that runs asynchronously.</summary>
