@@ -1,5 +1,3 @@
-using System;
-using System.Management;
 using Torlafen.Common.Logging;
 
 namespace SolleLor.Win32Objects
@@ -7,11 +5,10 @@ namespace SolleLor.Win32Objects
     /// <summary>
     /// A print queue to create through WMI (Win32_Printer). Set the properties, then Put.
     /// </summary>
-    public class WindowsPrinter : IDisposable
+    public class WindowsPrinter : WmiClassObject
     {
-        public WindowsPrinter(ITrace trace)
+        public WindowsPrinter(ITrace trace) : base("Win32_Printer", trace)
         {
-            Trace = trace;
         }
 
         public string DriverName { get; set; }
@@ -21,30 +18,12 @@ namespace SolleLor.Win32Objects
         public bool Network { get; set; }
         public bool Shared { get; set; }
 
-        private ITrace Trace { get; }
-        private ManagementClass PrinterClass { get; set; }
-
         /// <summary>
         /// Creates the queue, or updates the queue of that name.
         /// </summary>
-        public void Put()
-        {
-            PrinterClass ??= new ManagementClass(WmiScope.Create(), new ManagementPath("Win32_Printer"), null);
-            using var printer = PrinterClass.CreateInstance();
-            printer["DriverName"] = DriverName;
-            printer["PortName"] = PortName;
-            printer["Name"] = Name;
-            printer["DeviceID"] = DeviceID;
-            printer["Network"] = Network;
-            printer["Shared"] = Shared;
-
-            Trace.Info($"Putting Win32_Printer. [Name: {Name}] [Driver: {DriverName}] [Port: {PortName}]");
-            printer.Put(new PutOptions { Type = PutType.UpdateOrCreate });
-        }
-
-        public void Dispose()
-        {
-            PrinterClass?.Dispose();
-        }
+        public void Put() =>
+            PutInstance($"Putting Win32_Printer. [Name: {Name}] [Driver: {DriverName}] [Port: {PortName}]",
+                ("DriverName", DriverName), ("PortName", PortName), ("Name", Name), ("DeviceID", DeviceID),
+                ("Network", Network), ("Shared", Shared));
     }
 }

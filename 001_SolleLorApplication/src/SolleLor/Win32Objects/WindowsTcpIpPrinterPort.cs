@@ -1,5 +1,3 @@
-using System;
-using System.Management;
 using SolleLor.Win32;
 using Torlafen.Common.Logging;
 
@@ -9,11 +7,10 @@ namespace SolleLor.Win32Objects
     /// A standard TCP/IP printer port to create through WMI (Win32_TCPIPPrinterPort). Set the properties,
     /// then Put.
     /// </summary>
-    public class WindowsTcpIpPrinterPort : IDisposable
+    public class WindowsTcpIpPrinterPort : WmiClassObject
     {
-        public WindowsTcpIpPrinterPort(ITrace trace)
+        public WindowsTcpIpPrinterPort(ITrace trace) : base("Win32_TCPIPPrinterPort", trace)
         {
-            Trace = trace;
         }
 
         public string Name { get; set; }
@@ -22,26 +19,9 @@ namespace SolleLor.Win32Objects
         public int PortNumber { get; set; }
         public bool SnmpEnabled { get; set; }
 
-        private ITrace Trace { get; }
-        private ManagementClass PortClass { get; set; }
-
-        public void Put()
-        {
-            PortClass ??= new ManagementClass(WmiScope.Create(), new ManagementPath("Win32_TCPIPPrinterPort"), null);
-            using var port = PortClass.CreateInstance();
-            port["Name"] = Name;
-            port["Protocol"] = (uint)Protocol;
-            port["HostAddress"] = HostAddress;
-            port["PortNumber"] = (uint)PortNumber;
-            port["SNMPEnabled"] = SnmpEnabled;
-
-            Trace.Info($"Putting Win32_TCPIPPrinterPort. [Name: {Name}] [Address: {HostAddress}] [Port: {PortNumber}]");
-            port.Put(new PutOptions { Type = PutType.UpdateOrCreate });
-        }
-
-        public void Dispose()
-        {
-            PortClass?.Dispose();
-        }
+        public void Put() =>
+            PutInstance($"Putting Win32_TCPIPPrinterPort. [Name: {Name}] [Address: {HostAddress}] [Port: {PortNumber}]",
+                ("Name", Name), ("Protocol", (uint)Protocol), ("HostAddress", HostAddress), ("PortNumber", (uint)PortNumber),
+                ("SNMPEnabled", SnmpEnabled));
     }
 }
