@@ -139,18 +139,13 @@ namespace Torlafen.WEB
                         using (var input = entry.Open())
                         using (var output = File.Create(target))
                         {
-                            var buffer = new byte[81920];
-                            long written = 0;
-                            int read;
-                            while ((read = await input.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
+                            await CopyStreamAsync(input, output, written =>
                             {
-                                await output.WriteAsync(buffer, 0, read, token);
-                                written += read;
                                 if (total > 0)
                                 {
                                     progress?.Report(new ExtractProgress(ExtractProgressEvents.Progress, total, entry.FullName, written));
                                 }
-                            }
+                            }, token);
                         }
                     }
                 }
@@ -176,16 +171,23 @@ namespace Torlafen.WEB
         {
             using (var output = File.Create(destination))
             {
-                var buffer = new byte[81920];
-                long copied = 0;
-                int read;
-                while ((read = await input.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
-                {
-                    token.ThrowIfCancellationRequested();
-                    await output.WriteAsync(buffer, 0, read, token);
-                    copied += read;
-                    progress?.Report(new DownloadProgress(DownloadProgress.EventType.ProgressChanged, length, copied));
-                }
+                await CopyStreamAsync(input, output,
+                    copied => progress?.Report(new DownloadProgress(DownloadProgress.EventType.ProgressChanged, length, copied)), token);
+            }
+        }
+
+        /// <summary>Copies in chunks, telling after each chunk how many bytes are written so far.</summary>
+        private static async Task CopyStreamAsync(Stream input, Stream output, Action<long> written, CancellationToken token)
+        {
+            var buffer = new byte[81920];
+            long total = 0;
+            int read;
+            while ((read = await input.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
+            {
+                token.ThrowIfCancellationRequested();
+                await output.WriteAsync(buffer, 0, read, token);
+                total += read;
+                written(total);
             }
         }
 
