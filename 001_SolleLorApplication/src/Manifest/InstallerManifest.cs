@@ -27,7 +27,9 @@ namespace SolleLor.Manifest
 
         internal ManifestDocument Document { get; }
 
-        /// <summary>Throws <see cref="InvalidDataException"/> when the stream holds no readable manifest.</summary>
+        /// <summary>
+        /// Throws <see cref="InvalidDataException"/> when the stream holds no readable manifest.
+        /// </summary>
         public static InstallerManifest FromStream(Stream stream)
         {
             try
@@ -44,7 +46,9 @@ namespace SolleLor.Manifest
             }
         }
 
-        /// <summary>The runtimes that any of the titles needs.</summary>
+        /// <summary>
+        /// The runtimes that any of the titles needs.
+        /// </summary>
         public IEnumerable<DotNetDependency> GetDotNetDependencies(IEnumerable<SoftwareTitle> titles) =>
             Document.DotNet
                 .Where(d => d.RequiredBy.Intersect(titles).Any())

@@ -5,7 +5,9 @@ using SolleLor.Devices;
 
 namespace SolleLor.Manifest
 {
-    /// <summary>The drivers the manifest offers, one per model for the chosen priority.</summary>
+    /// <summary>
+    /// The drivers the manifest offers, one per model for the chosen priority.
+    /// </summary>
     public class PrinterCatalog
     {
         public PrinterCatalog(InstallerManifest manifest, VersionPriority priority)
@@ -17,7 +19,9 @@ namespace SolleLor.Manifest
         public InstallerManifest Manifest { get; }
         public VersionPriority Priority { get; }
 
-        /// <summary>Throws <see cref="KeyNotFoundException"/> when the manifest has no driver for the model.</summary>
+        /// <summary>
+        /// Throws <see cref="KeyNotFoundException"/> when the manifest has no driver for the model.
+        /// </summary>
         public PrinterInformation FromModel(PrinterModel model)
         {
             var entry = InstallerManifest.Choose(Manifest.Document.Printers.Where(p => p.Model == model), Priority, p => p.Priority, p => p.Version)
@@ -26,7 +30,9 @@ namespace SolleLor.Manifest
         }
     }
 
-    /// <summary>What the manifest offers for one printer model.</summary>
+    /// <summary>
+    /// What the manifest offers for one printer model.
+    /// </summary>
     public class PrinterInformation
     {
         public PrinterInformation(DeviceDriverInformation driverInstallInformation)

@@ -4,7 +4,9 @@ using SolleLor.Application.WPF;
 
 namespace SolleLor.Manifest
 {
-    /// <summary>The software titles the manifest offers, one entry per title for the chosen priority.</summary>
+    /// <summary>
+    /// The software titles the manifest offers, one entry per title for the chosen priority.
+    /// </summary>
     public class SoftwareCatalog
     {
         public SoftwareCatalog(InstallerManifest manifest, VersionPriority priority, ITrace trace)
@@ -18,7 +20,9 @@ namespace SolleLor.Manifest
         public VersionPriority Priority { get; }
         private ITrace Trace { get; }
 
-        /// <summary>Null when the manifest offers nothing for the title.</summary>
+        /// <summary>
+        /// Null when the manifest offers nothing for the title.
+        /// </summary>
         public SoftwareInformation FromTitle(SoftwareTitle title)
         {
             var entry = InstallerManifest.Choose(Manifest.Document.Software.Where(s => s.Title == title), Priority, s => s.Priority, s => s.Version);

@@ -26,7 +26,9 @@ namespace SolleLor
 
         public Version GetInstalledVersion() => InstalledDriverInfo.GetInstalledVersion();
 
-        /// <summary>A printer's own driver is required; a supplemental model's driver is optional.</summary>
+        /// <summary>
+        /// A printer's own driver is required; a supplemental model's driver is optional.
+        /// </summary>
         public bool IsComponentRequired(PrinterModel model) => Model == model;
     }
 }

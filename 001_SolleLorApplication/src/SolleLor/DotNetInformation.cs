@@ -38,7 +38,9 @@ namespace SolleLor
 
         public Version GetInstalledVersion() => DotNetVersions.IsVersionInstalled(VersionString) ? Version : null;
 
-        /// <summary>The software that needs the runtime does not run without it.</summary>
+        /// <summary>
+        /// The software that needs the runtime does not run without it.
+        /// </summary>
         public bool IsComponentRequired(PrinterModel model) => true;
     }
 }

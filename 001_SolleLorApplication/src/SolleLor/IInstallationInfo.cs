@@ -8,12 +8,16 @@ namespace SolleLor
     /// </summary>
     public interface IInstallationInfo
     {
-        /// <summary>Starts true when the component is not installed at the offered version or newer.</summary>
+        /// <summary>
+        /// Starts true when the component is not installed at the offered version or newer.
+        /// </summary>
         bool ShouldInstall { get; set; }
 
         Version Version { get; }
 
-        /// <summary>Null when the component is not installed.</summary>
+        /// <summary>
+        /// Null when the component is not installed.
+        /// </summary>
         Version GetInstalledVersion();
 
         bool IsComponentRequired(PrinterModel model);

@@ -26,7 +26,9 @@ namespace SolleLor
 
         public Version GetInstalledVersion() => CurrentInstallation.GetInstalledVersion();
 
-        /// <summary>A title is required only for the models the manifest names for it.</summary>
+        /// <summary>
+        /// A title is required only for the models the manifest names for it.
+        /// </summary>
         public bool IsComponentRequired(PrinterModel model) => RequiredFor.Contains(model);
     }
 }

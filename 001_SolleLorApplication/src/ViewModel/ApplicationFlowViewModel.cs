@@ -486,7 +486,7 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
 
             case InstallerPage.Setup:
                 //only change if model changes or if the manifest was freshly reloaded
-                if (SetupPrinter == null || resetViewModel)
+                if (SetupPrinter == null || resetViewModel || SetupPrinter.Model != SelectPrinter.SelectedPrinter)
                 {
                     SetupPrinter?.Dispose();
                     Trace.Info(

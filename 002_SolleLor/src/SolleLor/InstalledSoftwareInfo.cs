@@ -31,7 +31,9 @@ namespace SolleLor
             }
         }
 
-        /// <summary>The installed version, or null when the program is not installed.</summary>
+        /// <summary>
+        /// The installed version, or null when the program is not installed.
+        /// </summary>
         public Version GetInstalledVersion() =>
             Version.TryParse(FindEntryValue("DisplayVersion"), out var version) ? version : null;
 

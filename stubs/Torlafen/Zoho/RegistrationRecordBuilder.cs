@@ -20,9 +20,9 @@ namespace Torlafen.Zoho
 
         public AddressBuilder Address { get; } = new AddressBuilder();
 
-        public StringQueryBuilder Email { get; } = new StringQueryBuilder("Email", true, StringQueryBuilder.FieldFormat.Email);
+        public StringQueryBuilder Email { get; } = new StringQueryBuilder("Email", true);
 
-        public StringQueryBuilder PhoneNumber { get; } = new StringQueryBuilder("Phone_Number", false, StringQueryBuilder.FieldFormat.Phone);
+        public StringQueryBuilder PhoneNumber { get; } = new StringQueryBuilder("Phone_Number");
 
         public StringQueryBuilder Company { get; } = new StringQueryBuilder("Company");
 

@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace Torlafen.Zoho
 {
@@ -20,7 +19,7 @@ namespace Torlafen.Zoho
         }
 
         /// <summary>
-        /// A record with missing or malformed fields is not sent; its faults come back in StatusList.
+        /// A record with missing required fields is not sent; its faults come back in StatusList.
         /// </summary>
         public async Task<ZohoRecordResult> AddRecord(RegistrationRecordBuilder record)
         {
@@ -34,7 +33,8 @@ namespace Torlafen.Zoho
             using (var response = await _client.PostAsync(record.Form.Address, content).ConfigureAwait(false))
             {
                 var body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                return ZohoRecordResult.FromResponse(response.IsSuccessStatusCode, $"{(int)response.StatusCode} {response.ReasonPhrase}", body);
+                // An HTTP success is a success; the status line and the reply's body are kept as its statuses.
+                return new ZohoRecordResult(response.IsSuccessStatusCode, new[] { $"{(int)response.StatusCode} {response.ReasonPhrase}", body });
             }
         }
     }
@@ -50,51 +50,5 @@ namespace Torlafen.Zoho
         public bool Success { get; }
 
         public IEnumerable<string> StatusList { get; }
-
-        /// <summary>
-        /// Reads a reply such as {"message": "Record added"} or {"error": {"Email": "Invalid"}}; "error" may also be
-        /// a text or a list. A reply holding an error, or an HTTP failure, is no success.
-        /// </summary>
-        internal static ZohoRecordResult FromResponse(bool httpSuccess, string httpStatus, string body)
-        {
-            var statuses = new List<string>();
-            JToken error = null;
-            try
-            {
-                if (JToken.Parse(body ?? "") is JObject reply)
-                {
-                    if (reply["message"] is JValue message)
-                    {
-                        statuses.Add(message.ToString());
-                    }
-
-                    error = reply["error"];
-                }
-            }
-            catch (JsonException)
-            {
-            }
-
-            switch (error)
-            {
-                case JObject fields:
-                    statuses.AddRange(fields.Properties().Select(p => $"{p.Name}: {p.Value}"));
-                    break;
-                case JArray list:
-                    statuses.AddRange(list.Select(e => e.ToString()));
-                    break;
-                case JValue text:
-                    statuses.Add(text.ToString());
-                    break;
-            }
-
-            var success = httpSuccess && error == null;
-            if (!success && statuses.Count == 0)
-            {
-                statuses.Add(httpStatus);
-            }
-
-            return new ZohoRecordResult(success, statuses);
-        }
     }
 }

@@ -165,9 +165,10 @@ namespace SolleLor.Tests.Flow
         }
 
         [Theory]
-        [InlineData(PrinterModel.SignatureCassetteEVO, "vendor.example/CassetteDownloads")]
-        [InlineData(PrinterModel.SignatureSlide, "vendor.example/SlidePrinterDownloads")]
-        public async Task The_setup_page_links_the_models_downloads_goes_back_to_Select_and_continues_to_Choose(PrinterModel model, string downloads)
+        [InlineData(PrinterModel.SignatureCassetteEVO, "vendor.example/CassetteDownloads", PrinterModel.SignatureSlideEVO)]
+        [InlineData(PrinterModel.SignatureSlide, "vendor.example/SlidePrinterDownloads", PrinterModel.SignatureCassette)]
+        public async Task The_setup_page_links_the_models_downloads_goes_back_to_Select_and_continues_to_Choose(PrinterModel model, string downloads,
+            PrinterModel other)
         {
             var flow = await StartAsync(Vendor.Torlafen, Stores.Sample);
             Pick(flow, model);
@@ -179,6 +180,13 @@ namespace SolleLor.Tests.Flow
             Assert.Equal("Select", Where(flow));
             flow.NextPageCommand.Execute(null);
             Assert.NotSame(setup, flow.CurrentPage);
+
+            // The window's Previous keeps the page, unless another model is picked.
+            flow.PreviousPageCommand.Execute(null);
+            Pick(flow, other);
+            flow.NextPageCommand.Execute(null);
+            Assert.Equal(other, Assert.IsType<SetupPrinterVM>(flow.CurrentPage).Model);
+            Assert.NotEqual(downloads, flow.SetupPrinter.DownloadsPageLocation);
 
             flow.SetupPrinter.SetupFinishedCommand.Execute(null);
             Assert.Equal("Choose<Setup", Where(flow));

@@ -22,10 +22,14 @@ namespace SolleLor.Manifest.Remote
         public VersionPriority Priority { get; set; }
         public Version Version { get; set; }
 
-        /// <summary>The hardware ID of the printer whose installed driver is replaced.</summary>
+        /// <summary>
+        /// The hardware ID of the printer whose installed driver is replaced.
+        /// </summary>
         public string HardwareID { get; set; }
 
-        /// <summary>The file name of the driver package's INF, as the driver store knows it.</summary>
+        /// <summary>
+        /// The file name of the driver package's INF, as the driver store knows it.
+        /// </summary>
         public string InfName { get; set; }
     }
 
@@ -35,21 +39,29 @@ namespace SolleLor.Manifest.Remote
         public VersionPriority Priority { get; set; }
         public Version Version { get; set; }
 
-        /// <summary>The name Windows lists the installed program under.</summary>
+        /// <summary>
+        /// The name Windows lists the installed program under.
+        /// </summary>
         public string DisplayName { get; set; }
 
-        /// <summary>The models for which the title is required; for any other it is optional.</summary>
+        /// <summary>
+        /// The models for which the title is required; for any other it is optional.
+        /// </summary>
         public List<PrinterModel> RequiredFor { get; set; } = new List<PrinterModel>();
     }
 
     public class DotNetEntry
     {
-        /// <summary>The suffix of the runtime's installer, NetFx{VersionString}.exe.</summary>
+        /// <summary>
+        /// The suffix of the runtime's installer, NetFx{VersionString}.exe.
+        /// </summary>
         public string VersionString { get; set; }
 
         public Version Version { get; set; }
 
-        /// <summary>The titles that need this runtime.</summary>
+        /// <summary>
+        /// The titles that need this runtime.
+        /// </summary>
         public List<SoftwareTitle> RequiredBy { get; set; } = new List<SoftwareTitle>();
     }
 }

@@ -37,7 +37,9 @@ namespace SolleLor.Application.WPF.OfflineMode
         public VersionPriority Priority { get; }
         private ITrace Trace { get; } = TracerST.Instance;
 
-        /// <summary>False, after logging why, when the manifest or a package could not be copied.</summary>
+        /// <summary>
+        /// False, after logging why, when the manifest or a package could not be copied.
+        /// </summary>
         public async Task<bool> CreateOfflineInstallerAsync()
         {
             Trace.Info($"Creating offline installer. [Target: {TargetFilepath}] [Models: {string.Join(", ", Models)}]");
@@ -96,7 +98,9 @@ namespace SolleLor.Application.WPF.OfflineMode
             return drivers.Concat(titlePackages).Concat(runtimes).ToArray();
         }
 
-        /// <summary>Copies the program's folder, leaving out the target and any offline store of its own.</summary>
+        /// <summary>
+        /// Copies the program's folder, leaving out the target and any offline store of its own.
+        /// </summary>
         private void CopyProgram(string programFolder)
         {
             var target = Path.GetFullPath(TargetFilepath).TrimEnd(Path.DirectorySeparatorChar);

@@ -21,7 +21,9 @@ namespace SolleLor.Devices
 
         public string DriverStorePath { get; }
 
-        /// <summary>The highest version of the package in the store, or null when the store has none.</summary>
+        /// <summary>
+        /// The highest version of the package in the store, or null when the store has none.
+        /// </summary>
         public Version GetInstalledVersion()
         {
             if (string.IsNullOrEmpty(InfName) || !Directory.Exists(DriverStorePath))
@@ -38,7 +40,9 @@ namespace SolleLor.Devices
                 .Max();
         }
 
-        /// <summary>Reads "DriverVer = mm/dd/yyyy,w.x.y.z" from an INF.</summary>
+        /// <summary>
+        /// Reads "DriverVer = mm/dd/yyyy,w.x.y.z" from an INF.
+        /// </summary>
         private static Version ReadDriverVer(string infPath)
         {
             foreach (var line in File.ReadLines(infPath))
