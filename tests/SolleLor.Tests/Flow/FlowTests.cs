@@ -181,7 +181,7 @@ namespace SolleLor.Tests.Flow
             flow.NextPageCommand.Execute(null);
             Assert.NotSame(setup, flow.CurrentPage);
 
-            // The window's Previous keeps the page, unless another model is picked.
+            // After the window's Previous, another model gets its own Setup page.
             flow.PreviousPageCommand.Execute(null);
             Pick(flow, other);
             flow.NextPageCommand.Execute(null);
