@@ -122,11 +122,13 @@ namespace SolleLor
         {
             // Lists every standard TCP/IP printer port known to WMI on this machine.
             ObjectQuery query = new ObjectQuery("SELECT * FROM Win32_TCPIPPrinterPort");
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(null, query);
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(null, query);
+            using ManagementObjectCollection ports = searcher.Get();
 
-            foreach (ManagementObject port in searcher.Get())
+            foreach (ManagementObject port in ports)
             {
                 string name = port["Name"].ToString();
+                port.Dispose();
 
                 if (name == portName)
                 {

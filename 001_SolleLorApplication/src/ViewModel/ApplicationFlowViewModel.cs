@@ -407,9 +407,9 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                     return null;
                 case InstallerPage.UsbPrinterInstallation:
                 case InstallerPage.NetworkPrinterInstallation:
-                    // Back from either connection page returns to the connection-type choice, even
-                    // on USB-only printers that never showed it.
-                    return InstallerPage.SelectConnectionType;
+                    // Back from either connection page returns to the connection-type choice.
+                    // USB-only printers never showed it, so their USB page has no way back.
+                    return SelectedPrinterInstallation.HasEthernet ? InstallerPage.SelectConnectionType : null;
                 case InstallerPage.InstallSoftware:
                     return null;
                 case InstallerPage.BartenderInstall:

@@ -94,7 +94,8 @@ namespace SolleLor.Application.ViewModel
                 return;
             }
 
-            // Each new animation starts from the current value.
+            // Each new animation starts from the current value. A finished one is released first.
+            CurrentPercentAnimation?.Dispose();
             CurrentPercentAnimation = new PercentAnimation(ProgressPercentage, value, rateCalculation);
             CurrentPercentAnimation.Progress += (s, newValue) =>
             {

@@ -270,8 +270,9 @@ namespace SolleLor.Application.ViewModel
     #region Internal Methods
 
     /// <summary>
-    /// Throws if the printer has no network support or is offline. RefreshUsbValues must run before
-    /// RecentNetworkConfig and RecentDescription are read below.
+    /// Throws if the printer has no network support, is offline or its values cannot be read over
+    /// USB. RefreshUsbValues must succeed before RecentNetworkConfig and RecentDescription are read
+    /// below.
     /// </summary>
     internal static async Task<SetupStaticIpOverUsbViewModel> FromPrinterAsync(ITorlafenPrinter printer, ConstructorRegistry constructors, ISystemInformation systemInfo, INavigatePages navigator, ITrace trace)
     {
@@ -287,7 +288,10 @@ namespace SolleLor.Application.ViewModel
 
       var input = new StaticIpInput();
       var installer = new SetupStaticIpOverUsbViewModel(networkPrinter, constructors, systemInfo, input, navigator, trace);
-      await installer.RefreshUsbValues();
+      if (!await installer.RefreshUsbValues())
+      {
+        throw new PrinterException("Printer values could not be read over USB");
+      }
 
       installer.MacAddress = networkPrinter.NetworkSettings.MacAddressValue!;
 
@@ -453,8 +457,10 @@ namespace SolleLor.Application.ViewModel
         }
 
       }
-      catch (Exception)
+      catch (Exception e)
       {
+        Trace.Error(ExceptionMessage.Handled(e, "Exception encountered while setting static IP."));
+        Page = StaticIpViaUSBPages.StaticSetFailed;
         return false;
       }
     }

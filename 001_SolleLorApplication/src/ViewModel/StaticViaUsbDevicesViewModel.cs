@@ -129,13 +129,13 @@ namespace SolleLor.Application.ViewModel
     {
       get
       {
-        // AnyOnline looks only at listed USB entries. AllOffline and NoneFound look at the whole
-        // collection, which also holds printers that PrinterAdded skipped as non-USB.
+        // AnyOnline looks at the listed entries, AllOffline and NoneFound at every USB printer
+        // found, online or not. Non-USB printers in the collection do not count.
         if(InstalledPrinters.Any(p => p.IsOnline()))
         {
           return UsbPrinterInstallsStatus.AnyOnline;
         }
-        else if (Printers.GetCollection().Any())
+        else if (MaintainedList.Any())
         {
           return UsbPrinterInstallsStatus.AllOffline;
         }
@@ -172,7 +172,11 @@ namespace SolleLor.Application.ViewModel
 
       // A collection bound to a WPF view must be changed on its dispatcher thread, and this can
       // run from a background refresh.
-      Interaction.Dispatch(() => InstalledPrinters.Add(toAdd));
+      // The online-status handler may have added the printer while this one waited for Ready.
+      Interaction.Dispatch(() =>
+      {
+        if (!InstalledPrinters.Any(p => p.Printer == printer)) { InstalledPrinters.Add(toAdd); }
+      });
       OnPropertyChanged(nameof(InstallStatus));
     }
 
@@ -262,8 +266,17 @@ namespace SolleLor.Application.ViewModel
     private async void StartInstallDevice(DisplayPrinterStaticViaUsbViewModel display)
     {
       // Polling stays paused while the installer is shown, until ReturnToUsbDevices restarts it.
+      // An installer that cannot be made leaves the list polling again.
       RefreshPolling.Stop();
-      InstallingPrinter = await SetupStaticIpOverUsbViewModel.FromPrinterAsync(display.Printer, Constructors, SystemInfo, this.Navigator, Trace);
+      try
+      {
+        InstallingPrinter = await SetupStaticIpOverUsbViewModel.FromPrinterAsync(display.Printer, Constructors, SystemInfo, this.Navigator, Trace);
+      }
+      catch (Exception ex)
+      {
+        Trace.Error(ExceptionMessage.Handled(ex, $"Unexpected exception when starting the static IP setup."));
+        RefreshPolling.Start();
+      }
     }
 
     #endregion Private Methods

@@ -78,17 +78,6 @@ namespace SolleLor.Application.ViewModel
             IDriverInfo driverInfo, 
             ITrace trace) : base (device, driverInfo, trace)
         {
-            // A static printer stops on the CurrentStatic page without discovery, leaving the user
-            // to retry or switch to static install.
-            if (device.DhcpMode is DhcpModes.Static)
-            {
-                HostNamePage = HostNamePages.CurrentStatic;
-            }
-            else
-            {
-                TryConfigurePrinter();
-            }
-
             InstallHostNamePrinterCommand = new RelayCommand(_ => OnInstallerRequest(InstallerRequestOptions.StartInstall),
                 _ => IsHostNameDiscoverable && !HasErrors);
 
@@ -102,6 +91,18 @@ namespace SolleLor.Application.ViewModel
             SwitchToStaticInstallCommand = new RelayCommand(
                 _ => OnInstallerRequest(InstallerRequestOptions.SwitchToStatic),
                 _ => Device.DhcpMode is DhcpModes.Static);
+
+            // A static printer stops on the CurrentStatic page without discovery, leaving the user
+            // to retry or switch to static install. Discovery starts after the commands it
+            // notifies exist.
+            if (device.DhcpMode is DhcpModes.Static)
+            {
+                HostNamePage = HostNamePages.CurrentStatic;
+            }
+            else
+            {
+                TryConfigurePrinter();
+            }
         }
 
         internal override void Cancel()
@@ -192,11 +193,11 @@ namespace SolleLor.Application.ViewModel
                     HostNamePage = HostNamePages.FailedToSetDynamic;
                 }
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 Trace.Warning($"Discovery and set Dynamic task cancelled. [Printer: {Device.Printer}]");
-                // Cancellation during the wait shows the failure page instead of leaving
-                // Discovering on screen.
+                // Cancellation, during the wait or the lookup, shows the failure page instead of
+                // leaving Discovering on screen.
                 HostNamePage = HostNamePages.FailedToSetDynamic;
             }
         }

@@ -53,9 +53,10 @@ namespace SolleLor.Application.WPF
         private void UnhandledExceptionHandler(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             // Marking the exception handled stops WPF from ending the process for UI-thread
-            // exceptions. The exception is only logged.
+            // exceptions. The exception is logged, then the installer shuts down.
             e.Handled = true;
             HandleException( e.Exception );
+            Shutdown();
         }
 
         private void SetupExceptionHandler()

@@ -14,15 +14,28 @@ namespace SolleLor.Application.WPF
 
         /// <summary>
         /// A zero timeout means no waiting. Null is returned when another process holds the mutex.
-        /// The caller must keep the instance and dispose it to give up ownership.
+        /// A mutex left abandoned by an instance that ended without releasing it is owned all the
+        /// same. The caller must keep the instance and dispose it to give up ownership.
         /// </summary>
         public static SingleInstanceManager GetInstance(string appName, Guid appGuid)
         {
             var appMutex = new Mutex( false, $"{appName}:{appGuid.ToString()}" );
 
-            return appMutex.WaitOne(TimeSpan.Zero)
-                ? new SingleInstanceManager( appMutex )
-                : null;
+            bool owned;
+            try
+            {
+                owned = appMutex.WaitOne(TimeSpan.Zero);
+            }
+            catch (AbandonedMutexException)
+            {
+                owned = true;
+            }
+
+            if (owned)
+                return new SingleInstanceManager( appMutex );
+
+            appMutex.Dispose();
+            return null;
         }
 
         public void Dispose()

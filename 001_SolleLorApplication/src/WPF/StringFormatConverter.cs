@@ -16,7 +16,7 @@ namespace SolleLor.Application.WPF
             // Values too "short", can't parse it
             if (values.Length < 1)
                 return "";
-            if (values[0] == DependencyProperty.UnsetValue)
+            if (values[0] == DependencyProperty.UnsetValue || values[0] == null)
                 return "";
             // If any other value is EMPTY (DependencyProperty.UnsetValue is used as evaluation since using Binding on non-existent property will set the Value to this)
             if (values.Any(v => v == DependencyProperty.UnsetValue || v == null))

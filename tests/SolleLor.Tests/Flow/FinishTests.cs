@@ -61,12 +61,15 @@ namespace SolleLor.Tests.Flow
 
                 Assert.Equal(offered, string.Join(" ", page.InstalledSoftware.Select(s => ((SoftwareLauncher)s.Value).Title)));
                 Assert.True(page.LaunchAndCloseCommand.CanExecute(null));
+                var willLaunchChanges = 0;
+                page.PropertyChanged += (s, e) => willLaunchChanges += e.PropertyName == nameof(page.WillLaunch) ? 1 : 0;
                 foreach (var title in page.InstalledSoftware)
                 {
                     title.Should = false;
                 }
 
                 Assert.False(page.LaunchAndCloseCommand.CanExecute(null));
+                Assert.Equal(page.InstalledSoftware.Count(), willLaunchChanges);
             }
             finally
             {

@@ -51,15 +51,15 @@ namespace SolleLor.Tests.Flow
         [InlineData(Vendor.Torlafen, true, PrinterModel.SignatureCassetteEVO,
             "Select Setup<Select Choose<Setup SelectConnectionType UsbPrinterInstallation<SelectConnectionType Register Finish<Register")]
         [InlineData(Vendor.Torlafen, false, PrinterModel.SignatureCassette,
-            "Select Setup<Select Choose<Setup UsbPrinterInstallation<SelectConnectionType Finish")]
+            "Select Setup<Select Choose<Setup UsbPrinterInstallation Finish")]
         [InlineData(Vendor.Syranex, true, PrinterModel.SignatureSlideEVO,
             "Select Choose<Select SelectConnectionType UsbPrinterInstallation<SelectConnectionType Register SyranexWorkstationInstall<Register Finish<SyranexWorkstationInstall")]
         [InlineData(Vendor.Syranex, false, PrinterModel.SignatureSlide,
-            "Select Choose<Select UsbPrinterInstallation<SelectConnectionType SyranexWorkstationInstall Finish<SyranexWorkstationInstall")]
+            "Select Choose<Select UsbPrinterInstallation SyranexWorkstationInstall Finish<SyranexWorkstationInstall")]
         [InlineData(Vendor.Syranex, true, PrinterModel.Advantage4,
             "Select Choose<Select SelectConnectionType UsbPrinterInstallation<SelectConnectionType BartenderInstall Register<BartenderInstall SyranexWorkstationInstall<Register Finish<SyranexWorkstationInstall")]
         [InlineData(Vendor.PrivateLabel, false, PrinterModel.Discovery3400,
-            "Select Choose<Select UsbPrinterInstallation<SelectConnectionType BartenderInstall Finish<BartenderInstall")]
+            "Select Choose<Select UsbPrinterInstallation BartenderInstall Finish<BartenderInstall")]
         public async Task Each_page_leads_on_and_back_by_vendor_registration_BarTender_and_Ethernet(Vendor oem, bool registration, PrinterModel model, string path)
         {
             Reset();

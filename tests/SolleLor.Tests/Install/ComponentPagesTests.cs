@@ -124,6 +124,22 @@ namespace SolleLor.Tests.Install
         }
 
         [Fact]
+        public async Task A_failed_driver_install_offers_its_retry_as_it_ends()
+        {
+            using (var store = new TempFolder())
+            {
+                var page = new InstallComponentsViewModel(Printer().Object, new FileStore(Stores.Local(store.Path), new NullTracer(), FileStoreTransferMode.Local), new NullTracer(), Mock.Of<INavigatePages>());
+                var offered = new List<bool>();
+                page.RetryCommand.CanExecuteChanged += (s, e) => offered.Add(page.RetryCommand.CanExecute(null));
+
+                Assert.False(await page.InstallDriver());
+
+                await Stores.Until(() => offered.Count > 0);
+                Assert.True(offered.Last());
+            }
+        }
+
+        [Fact]
         public async Task A_failed_install_can_be_retried()
         {
             using (var store = new TempFolder())

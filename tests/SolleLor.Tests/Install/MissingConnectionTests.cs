@@ -43,21 +43,30 @@ namespace SolleLor.Tests.Install
         }
 
         [Fact]
-        public async Task A_cancelled_retry_stays_on_the_page_and_close_shuts_down()
+        public async Task A_cancelled_retry_stays_on_the_page_a_later_one_goes_on_and_close_shuts_down()
         {
             using (var folder = new TempFolder())
+            using (var server = new LoopbackServer(folder.Path))
             {
                 File.Copy(Path.Combine(Stores.Sample, FileStore.ManifestFileName), Path.Combine(folder.Path, FileStore.ManifestFileName));
                 var pages = new Mock<INavigatePages>();
                 var shutdown = new Mock<IShutdownApplication>();
-                var page = new MissingConnectionViewModel(new FileStore(Stores.Local(folder.Path), new NullTracer(), FileStoreTransferMode.Local).GetManifestFileObject(),
+                var page = new MissingConnectionViewModel(new FileStore(Stores.Online(server.Address), new NullTracer(), FileStoreTransferMode.Unknown).GetManifestFileObject(),
                     InstallerPage.Choose, pages.Object, Vendor.Torlafen, shutdown.Object, new NullTracer());
+                var retry = (AsyncCommand<object, bool>)page.RetryCommand;
+                var held = new TaskCompletionSource<bool>();
+                server.Held = held.Task;
 
+                var first = retry.ExecuteAsync(null);
                 page.CancelCommand.Execute(null);
-                Assert.False(await ((AsyncCommand<object, bool>)page.RetryCommand).ExecuteAsync(null));
+                Assert.False(await first);
 
                 Assert.Equal(ActionState.Cancelled, page.RetryState);
                 pages.Verify(p => p.NextPage(It.IsAny<bool>()), Times.Never);
+                server.Held = Task.CompletedTask;
+                held.SetResult(true);
+                Assert.True(await retry.ExecuteAsync(null));
+                pages.Verify(p => p.NextPage(false), Times.Once);
                 Assert.True(page.CloseCommand.CanExecute(null));
                 page.CloseCommand.Execute(null);
                 shutdown.Verify(s => s.Shutdown(), Times.Once);

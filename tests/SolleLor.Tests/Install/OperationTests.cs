@@ -1,5 +1,7 @@
 using System;
+using System.Threading.Tasks;
 using SolleLor.Application.ViewModel;
+using SolleLor.Application.ViewModel.ViewModels;
 using SolleLor.Application.WPF.Views.InstallPages;
 using Xunit;
 
@@ -23,6 +25,18 @@ namespace SolleLor.Tests.Install
             Assert.Equal(state, operation.State);
             Assert.Equal(message, operation.ErrorMessage);
             Assert.Equal(installEvent == InstallSoftwareEvent.Succeeded ? new Version(1, 2) : null, operation.InstalledVersion);
+        }
+
+        [Fact]
+        public async Task A_progress_animation_stops_at_a_target_with_more_decimals()
+        {
+            using (var animation = new PercentAnimation(0, 1 / 3.0, PercentAnimation.StaticRate))
+            {
+                animation.StartAnimation();
+
+                await Stores.Until(() => !animation.IsAnimating);
+                Assert.Equal(0.33, animation.CurrentPercent);
+            }
         }
     }
 }

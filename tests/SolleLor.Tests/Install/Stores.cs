@@ -86,6 +86,9 @@ namespace SolleLor.Tests.Install
 
         public string Address { get; }
 
+        /// <summary>Requests are answered once this completes.</summary>
+        public Task Held { get; set; } = Task.CompletedTask;
+
         public void Dispose() => _listener.Close();
 
         private async Task ServeAsync()
@@ -96,25 +99,33 @@ namespace SolleLor.Tests.Install
                 try
                 {
                     context = await _listener.GetContextAsync();
+                    await Held;
                 }
                 catch (Exception)
                 {
                     return;
                 }
 
-                var file = Path.Combine(_folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Substring("/store/".Length)));
-                if (File.Exists(file))
+                try
                 {
-                    var bytes = File.ReadAllBytes(file);
-                    context.Response.ContentLength64 = bytes.Length;
-                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                }
-                else
-                {
-                    context.Response.StatusCode = 404;
-                }
+                    var file = Path.Combine(_folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Substring("/store/".Length)));
+                    if (File.Exists(file))
+                    {
+                        var bytes = File.ReadAllBytes(file);
+                        context.Response.ContentLength64 = bytes.Length;
+                        await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
 
-                context.Response.Close();
+                    context.Response.Close();
+                }
+                catch (Exception)
+                {
+                    // The client went away, e.g. a cancelled download.
+                }
             }
         }
     }

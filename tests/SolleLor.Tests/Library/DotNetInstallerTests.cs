@@ -52,6 +52,10 @@ namespace SolleLor.Tests.Library
                 key.Key.SetValue("Release", 461808);
                 Assert.True(DotNetVersions.IsVersionInstalled("472"));
                 Assert.False(DotNetVersions.IsVersionInstalled("48"));
+
+                // 4.8.1's lowest documented release, on Windows 11 2022 Update.
+                key.Key.SetValue("Release", 533320);
+                Assert.True(DotNetVersions.IsVersionInstalled("481"));
             }
         }
     }

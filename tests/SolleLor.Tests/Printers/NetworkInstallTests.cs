@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using SolleLor.Application.ViewModel;
 using SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages;
 using Torlafen.Common.UI.WPF.Command.Generic;
+using Torlafen.Print;
 using Torlafen.Print.PrinterDefinitions;
 using Xunit;
 using static SolleLor.Tests.Printers.PrinterTestBed;
@@ -33,6 +34,9 @@ namespace SolleLor.Tests.Printers
             var device = Slide(6, DhcpModes.Dynamic);
             var discovered = await DiscoverAsync(6);
             device.Online = false;
+            // An offline printer gives no info page; its queue is looked up by its address alone.
+            await discovered.RefreshPrintQueueForPrinter();
+            Assert.False(discovered.IsInstalled);
 
             var installer = await Task.Run(() => new HostNameInstallerViewModel(discovered, discovered.Printer.Driver, Trace));
             await Task.Delay(1500);
@@ -63,6 +67,12 @@ namespace SolleLor.Tests.Printers
             Assert.Equal(DynamicIpPages.ReadyToInstall, installer.Page);
             Assert.Equal("127.0.0.17", discovered.IpAddress.ToString());
             Assert.Equal(DhcpModes.MdnsDhcp, discovered.DhcpMode);
+
+            // The page follows the status of the printer found at the new address.
+            Assert.False(discovered.CanSendCommands);
+            device.Status = SystemStatus.Ready;
+            await ((IDevice)discovered.Printer).UpdateStatusAsync();
+            Assert.True(discovered.CanSendCommands);
         }
 
         // SetupStaticIpViewModel reads this machine's subnet through NetworkUtils, which Mono cannot (PrefixOrigin), so the

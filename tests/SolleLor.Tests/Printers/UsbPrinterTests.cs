@@ -45,6 +45,22 @@ namespace SolleLor.Tests.Printers
         }
 
         [Fact]
+        public async Task A_usb_printer_that_drops_off_as_its_setup_opens_leaves_the_list_polling()
+        {
+            Reset();
+            var device = Slide(12, usb: true);
+            var list = await ListUsbPrintersAsync();
+            await WaitUntil(() => list.InstalledPrinters.Count == 1);
+
+            device.Online = false;
+            list.InstallDeviceCommand.Execute(list.InstalledPrinters[0]);
+
+            await WaitUntil(() => list.InstalledPrinters.Count == 0);
+            Assert.Null(list.InstallingPrinter);
+            list.NetworkDiscoveryEnumCommand.Execute(null);
+        }
+
+        [Fact]
         public async Task A_usb_printer_is_given_its_static_address_over_the_cable()
         {
             Reset();

@@ -96,11 +96,12 @@ namespace SolleLor.Application.ViewModel.ViewModels
                     CurrentPercent = To;
                 }
 
-                // Rounding keeps repeated 0.01 steps from building up floating-point error.
+                // Rounding keeps repeated 0.01 steps from building up floating-point error. To is
+                // rounded alike for the check, so a To with more decimals still ends the animation.
                 CurrentPercent = Math.Round(CurrentPercent, 2);
                 Progress?.Invoke(this, CurrentPercent);
 
-                if (CurrentPercent < To)
+                if (CurrentPercent < Math.Round(To, 2))
                 {
                     QueueProgressTick(CurrentPercent, false);
                 }

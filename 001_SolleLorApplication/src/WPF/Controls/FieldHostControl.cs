@@ -22,6 +22,8 @@ namespace SolleLor.Application.WPF.Controls
                 return;
 
             FieldHostControl hostControl = (FieldHostControl)d; //Will never fail, as the DP's owner type must be this.
+            if (e.OldValue is FieldInfoObject oldFieldInfo)
+                oldFieldInfo.ErrorsUpdated -= hostControl.ErrorInfoCollection_CollectionChanged;
             if (e.NewValue != null)
             {
                 hostControl.FieldInfo.ErrorsUpdated += hostControl.ErrorInfoCollection_CollectionChanged;

@@ -142,6 +142,7 @@ namespace SolleLor.Application.WPF.Controls
             else
             {
                 bar.InProgressAnimation.Dispose();
+                bar.InProgressAnimation = null;
                 if(bar.Highlighted >= 0)
                     bar.Lines[bar.Highlighted].SetHighlighted(false);
             }
@@ -184,17 +185,27 @@ namespace SolleLor.Application.WPF.Controls
         /// </summary>
         private void InProgressAnimation_Elapsed(object state)
         {
-            var isVisible = Dispatcher.Invoke(() => IsVisible);
-            if (!isVisible)
-                return;
-
-            // SetHighlighted touches UI elements, so it must run on the UI thread.
-            Dispatcher?.Invoke(() =>
+            try
             {
-                SetHighlighted(Highlighted + 1);
-            });
+                var isVisible = Dispatcher.Invoke(() => IsVisible);
+                if (!isVisible)
+                    return;
 
-            InProgressAnimation.Change(30 + 3 * ((Math.Abs(Highlighted - 4)^2)), Timeout.Infinite);
+                // SetHighlighted touches UI elements, so it must run on the UI thread. The timer is
+                // re-armed there too, so a stop on the UI thread is never followed by a tick.
+                Dispatcher?.Invoke(() =>
+                {
+                    if (!IsAnimating)
+                        return;
+
+                    SetHighlighted(Highlighted + 1);
+                    InProgressAnimation.Change(30 + 3 * ((Highlighted - 4) * (Highlighted - 4)), Timeout.Infinite);
+                });
+            }
+            catch (TaskCanceledException)
+            {
+                // Ignore: The application shut down while the timer was armed.
+            }
         }
 
         /// <summary>
@@ -211,7 +222,7 @@ namespace SolleLor.Application.WPF.Controls
 
                 if (IsVisible)
                 {
-                    InProgressAnimation.Change(30 + 3 * (Math.Abs(Highlighted - 4) ^ 2), Timeout.Infinite);
+                    InProgressAnimation.Change(30 + 3 * ((Highlighted - 4) * (Highlighted - 4)), Timeout.Infinite);
                 }
                 else
                 {
@@ -257,6 +268,7 @@ namespace SolleLor.Application.WPF.Controls
             {
                 // P0 scales by 100 and rounds to a whole percent, so 0.456 displays as 46 percent.
                 PercentageText.Text = $"{Percentage:P0}";
+                PercentageText.Visibility = Visibility.Visible;
             }
             else
             {
@@ -266,7 +278,7 @@ namespace SolleLor.Application.WPF.Controls
         }
 
         /// <summary>
-        /// Spokes are filled in order from the first.
+        /// Spokes are filled in order from the first; the rest are unfilled.
         /// </summary>
         private void UpdatePercentFilled()
         {
@@ -284,9 +296,9 @@ namespace SolleLor.Application.WPF.Controls
                 numFilled = Lines.Count;
             }
 
-            for (var i = 1; i <= numFilled; i++)
+            for (var i = 1; i <= Lines.Count; i++)
             {
-                Lines[i - 1].Fill(true);
+                Lines[i - 1].Fill(i <= numFilled);
             }
         }
     }

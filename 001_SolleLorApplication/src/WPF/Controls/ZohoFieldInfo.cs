@@ -9,6 +9,8 @@ namespace SolleLor.Application.WPF.Controls
     {
         public event EventHandler FieldUpdated;
 
+        private PropertyChangedEventHandler FieldHandler { get; set; }
+
         public ZohoFormElement Field
         {
             get { return (ZohoFormElement)GetValue(FieldProperty); }
@@ -28,16 +30,22 @@ namespace SolleLor.Application.WPF.Controls
 
             if (e.NewValue != e.OldValue)
             {
+                if (e.OldValue is ZohoFormElement oldField)
+                {
+                    oldField.PropertyChanged -= fieldInfoObject.FieldHandler;
+                }
+
                 fieldInfoObject.FieldUpdated?.Invoke(fieldInfoObject, new EventArgs());
                 if (fieldInfoObject.Field is null)
                 {
                     return;
                 }
 
-                // Only the new element gets a handler here, so its ErrorValue changes refresh the
+                // Only the new element keeps a handler, so its ErrorValue changes refresh the
                 // errors.
-                fieldInfoObject.Field.PropertyChanged += (fieldObject, propertChangedArgs) =>
+                fieldInfoObject.FieldHandler = (fieldObject, propertChangedArgs) =>
                     fieldInfoObject.Field_PropertyChanged(fieldObject, propertChangedArgs,fieldInfoObject);
+                fieldInfoObject.Field.PropertyChanged += fieldInfoObject.FieldHandler;
             }
         }
 

@@ -61,9 +61,9 @@ namespace SolleLor.Application.WPF.Views
         public ICommand RetryCommand { get; }
 
         /// <summary>
-        /// Created once and never replaced, so one cancellation also applies to every later retry.
+        /// Replaced at each retry, so a cancellation stops only the retry that was running.
         /// </summary>
-        private CancellationTokenSource CancelSource { get; } = new CancellationTokenSource();
+        private CancellationTokenSource CancelSource { get; set; } = new CancellationTokenSource();
 
         /// <summary>
         /// Only drops subscribers, so this object stops referencing their handlers.
@@ -100,6 +100,7 @@ namespace SolleLor.Application.WPF.Views
             Trace.Info($"Retrying file operation. [FileStoreOperation: {RetryFileObject}]");
             // Set before the await, so the commands disable themselves for the whole transfer.
             RetryState = ActionState.InProgress;
+            CancelSource = new CancellationTokenSource();
 
             try
             {

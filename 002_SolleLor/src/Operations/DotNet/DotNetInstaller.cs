@@ -28,7 +28,7 @@ namespace Operations.DotNet
             {
                 Trace.Info("Starting .exe install from: " + executablePath);
                 progress.Report(InstallSoftwareProgress.Running());
-                var updateProcess = System.Diagnostics.Process.Start(executablePath, "");
+                using var updateProcess = System.Diagnostics.Process.Start(executablePath, "");
 
                 if (updateProcess == null)
                 {

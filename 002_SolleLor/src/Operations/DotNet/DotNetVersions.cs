@@ -86,7 +86,7 @@ namespace Operations.DotNet
                 "471" => CheckVersion45X(461308),
                 "472" => CheckVersion45X(461808),
                 "48" => CheckVersion45X(528040),
-                "481" => CheckVersion45X(533325),
+                "481" => CheckVersion45X(533320),
                 _ => throw new InvalidOperationException()
             };
         }

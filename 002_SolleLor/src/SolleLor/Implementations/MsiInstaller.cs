@@ -48,7 +48,7 @@ namespace SolleLor.Implementations
 
             try
             {
-                Process updateProcess = Process.Start(psi);
+                using Process updateProcess = Process.Start(psi);
 
                 if (updateProcess == null)
                 {

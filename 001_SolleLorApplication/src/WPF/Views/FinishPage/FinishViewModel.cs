@@ -36,13 +36,13 @@ namespace SolleLor.Application.WPF.Views.FinishPage
         .Where(c => c.GetInstalledVersion() != null && ShouldLaunch(c.Title))
         .Select(c =>
         {
-          var launcher = new SoftwareLauncher(c, Trace);
+          var launcher = new ShouldDecorator<ILaunch>(new SoftwareLauncher(c, Trace));
           launcher.PropertyChanged += (s, a) =>
           {
             OnPropertyChanged(nameof(WillLaunch));
             LaunchAndCloseCommand.RaiseCanExecuteChanged();
           };
-          return new ShouldDecorator<ILaunch>(launcher);
+          return launcher;
         })
         .ToList();
       

@@ -157,11 +157,13 @@ namespace SolleLor.Application.WPF.Views.InstallPages
       catch (OperationCanceledException e)
       {
         Trace.Warning("Driver installation cancelled");
+        DriverInstaller.InstallerState = ActionState.Cancelled;
         return false;
       }
       catch (Exception e)
       {
         Trace.Warning(ExceptionMessage.Handled(e, "Unexpected exception in driver installation."));
+        DriverInstaller.InstallerState = ActionState.Failed;
         return false;
       }
       finally
@@ -205,11 +207,13 @@ namespace SolleLor.Application.WPF.Views.InstallPages
           catch (OperationCanceledException e)
           {
             Trace.Warning($"Software installation cancelled. [Installer: {SelectedInstaller}]");
+            installer.InstallerState = ActionState.Cancelled;
             return false;
           }
           catch (Exception e)
           {
             Trace.Warning(ExceptionMessage.Handled(e, $"Unexpected exception in software installation. [Installer: {SelectedInstaller}]"));
+            installer.InstallerState = ActionState.Failed;
             allSuccess = false;
           }
         }

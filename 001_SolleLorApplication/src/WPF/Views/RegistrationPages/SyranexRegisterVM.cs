@@ -107,8 +107,9 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
             try
             {
                 // Cancels itself after one minute, which bounds each poll even if nothing else
-                // cancels it.
-                SerialNumberThreadCancelTokenSource = new CancellationTokenSource(TimeSpan.FromMinutes(1));
+                // cancels it. It is disposed when the poll ends.
+                using var cancelSource = new CancellationTokenSource(TimeSpan.FromMinutes(1));
+                SerialNumberThreadCancelTokenSource = cancelSource;
                 var newSerialNumber = await SerialNumberHelper.PollForSerialNumberAsync(Info.Printers, Trace, SerialNumberThreadCancelTokenSource.Token);
                 // A null or empty result leaves SerialNumber unchanged and reports false.
                 if (string.IsNullOrEmpty(newSerialNumber))
@@ -122,8 +123,9 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
             finally
             {
                 // Cleared in finally so that OnNavigateTo can restart polling after a timeout, a
-                // cancellation or an exception.
+                // cancellation or an exception. The disposed source is dropped too.
                 IsPollingForSerialNumber = false;
+                SerialNumberThreadCancelTokenSource = null;
             }
         }
 

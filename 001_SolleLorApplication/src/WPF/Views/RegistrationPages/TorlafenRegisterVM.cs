@@ -141,7 +141,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
 
             // The using declaration keeps the file open until the method returns, which is after
             // parsing and logging.
-            using var fileStream = System.IO.File.Open((string)package, System.IO.FileMode.Open);
+            using var fileStream = System.IO.File.Open((string)package, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
 
             var families = selectionGetter.GetProductFamilySelection(fileStream);
             // The log text is shaped like "FamA<M1, M2>, FamB<M3>".
@@ -158,14 +158,14 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
         }
 
         /// <summary>
-        /// Requires the form to exist, because polling is cancelled through it before leaving the
-        /// page.
+        /// Polling is cancelled through the form before leaving the page. Without a form (the
+        /// definitions could not be downloaded) nothing polls, and the page is left at once.
         /// </summary>
         private void SkipRegistration(object obj)
         {
             Trace.Info($"Skipping Registration but Serial number is still polling, cancel polling now.");
 
-            TorlafenRegistrationBuilder.CancelSerialNumberPollingCommand.Execute(null);
+            TorlafenRegistrationBuilder?.CancelSerialNumberPollingCommand.Execute(null);
 
             PageNavigator.NextPage(false);
         }

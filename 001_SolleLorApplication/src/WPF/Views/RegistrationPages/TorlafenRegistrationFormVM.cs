@@ -139,14 +139,14 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
         {
             get
             {
-                // The builder stores the opt-in as text; the setter writes "True" or "False",
-                // which bool.Parse reads back.
+                // The builder stores the opt-in as text; the setter writes "True", "False" or
+                // null, which bool.Parse or the null check reads back.
                 var val = RegistrationBuilder.ReceiveEmailsOptIn.Value;
                 return val != null ? (bool?)bool.Parse(val) : null;
             }
             set
             {
-                RegistrationBuilder.ReceiveEmailsOptIn.Value = value.ToString();
+                RegistrationBuilder.ReceiveEmailsOptIn.Value = value?.ToString();
                 OnPropertyChanged();
             }
         }
@@ -259,8 +259,9 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
             try
             {
                 // The source cancels itself after one minute, so a poll that finds nothing ends
-                // with TaskCanceledException, not false.
-                SerialNumberThreadCancelTokenSource = new CancellationTokenSource(TimeSpan.FromMinutes(1));
+                // with TaskCanceledException, not false. It is disposed when the poll ends.
+                using var cancelSource = new CancellationTokenSource(TimeSpan.FromMinutes(1));
+                SerialNumberThreadCancelTokenSource = cancelSource;
                 var newSerialNumber = await SerialNumberHelper.PollForSerialNumberAsync(Info.Printers, Trace, SerialNumberThreadCancelTokenSource.Token);
                 if (string.IsNullOrEmpty(newSerialNumber))
                 {
@@ -275,8 +276,9 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
             finally
             {
                 // Cleared even when cancellation or the timeout throws, so polling can be started
-                // again.
+                // again. The disposed source is dropped too.
                 IsPollingForSerialNumber = false;
+                SerialNumberThreadCancelTokenSource = null;
             }
         }
 

@@ -35,9 +35,6 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             Trace = trace;
             // Set on the field so no change notification is raised during construction.
             _canSendCommands = ((IDevice)Printer).DeviceInterface.CanSendCommands;
-
-            ((IDevice)Printer).StatusChanged += Printer_StatusChanged;
-            ((ITorlafenPrinter)Printer).PrintQueueUpdated += Printer_PrintQueueUpdated;
         }
 
         #endregion Constructors
@@ -46,7 +43,25 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
         public ConstructorRegistry Constructors { get; }
 
-        public IHaveNetworkConnection Printer { get; private set; }
+        private IHaveNetworkConnection _printer;
+        public IHaveNetworkConnection Printer
+        {
+            get => _printer;
+            private set
+            {
+                // The events follow the printer, so a replaced printer keeps updating
+                // CanSendCommands and IsInstalled.
+                if (_printer != null)
+                {
+                    ((IDevice)_printer).StatusChanged -= Printer_StatusChanged;
+                    ((ITorlafenPrinter)_printer).PrintQueueUpdated -= Printer_PrintQueueUpdated;
+                }
+
+                _printer = value;
+                ((IDevice)_printer).StatusChanged += Printer_StatusChanged;
+                ((ITorlafenPrinter)_printer).PrintQueueUpdated += Printer_PrintQueueUpdated;
+            }
+        }
 
         public ISystemInformation SystemInfo { get; }
         private ITrace Trace { get; }
@@ -372,8 +387,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
         private async Task RefreshValuesAsync()
         {
-            // Network values come from this one instance even if Printer is replaced during the
-            // awaits.
+            // All values come from this one instance even if Printer is replaced during the awaits.
             var printer = Printer;
             var networkConfig = await printer.NetworkSettings.GetNetworkConfiguration(true);
             RecentConfig = networkConfig;
@@ -387,14 +401,14 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
             // Host name and Bonjour name are only available for TCP connections. For any other
             // connection they keep their previous values.
-            if (((ITorlafenPrinter)Printer).Connection is TcpPrinterAPI tcp)
+            if (((ITorlafenPrinter)printer).Connection is TcpPrinterAPI tcp)
             {
                 DeviceName = tcp.CachedInfoPage.Value.HostName;
                 BonjourName = $"{DeviceName}.local";
             }
 
-            SerialNumber = await ((ITorlafenPrinter)Printer).DeviceInfo.GetDeviceSerialNumber(true);
-            Description = (await ((ITorlafenPrinter)Printer).DeviceInfo.GetDescriptionAsync(true)).Text;
+            SerialNumber = await ((ITorlafenPrinter)printer).DeviceInfo.GetDeviceSerialNumber(true);
+            Description = (await ((ITorlafenPrinter)printer).DeviceInfo.GetDescriptionAsync(true)).Text;
         }
 
         #endregion Private Methods

@@ -63,10 +63,6 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 this.OnPage = InstallNetworkDevicesPages.EnumDevices;
             };
 
-            // Starts scanning as soon as the page is constructed. The user does not have to press
-            // Rescan.
-            this.TryScanNetworkDevices();
-
             this.RescanCommand = new RelayCommand(
             execute: (obj) => TryScanNetworkDevices(),
             canExecute: (obj) => !this.IsScanning);
@@ -91,6 +87,10 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             this.ContinueCommand = new RelayCommand(
                 execute: (obj) => navigator.NextPage(false),
                 canExecute: (obj) => !this.IsScanning);
+
+            // Starts scanning as soon as the page is constructed, after the commands the scan
+            // notifies exist. The user does not have to press Rescan.
+            this.TryScanNetworkDevices();
         }
 
         public ConstructorRegistry Constructors { get; }
@@ -227,10 +227,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         private void CancelScan()
         {
             // With no scan running, there is nothing to cancel and the call does nothing.
-            if (this.ScanCancelTokenSource != null)
-            {
-                this.ScanCancelTokenSource.Cancel();
-            }
+            this.ScanCancelTokenSource?.Cancel();
         }
 
         private void RequestDeviceInstall(DiscoveredNetworkDeviceViewModel device)

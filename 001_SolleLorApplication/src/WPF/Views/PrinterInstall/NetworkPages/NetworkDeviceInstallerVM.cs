@@ -132,12 +132,9 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             IPAddress gatewayAddress = NetworkUtils.GetDefaultGateway();
             IsOnLocalSubnet = NetworkUtils.IsInSameSubnet(Device.IpAddress, gatewayAddress, subnetMask);
 
-            // This only ever switches to StaticIP. For a local device, the mode left from the
-            // previous selection or the user's choice stays.
-            if (!IsOnLocalSubnet)
-            {
-                this.NetworkInstallMode = NetworkInstallModes.StaticIP;
-            }
+            // A device outside the local subnet switches to StaticIP. A local device starts again
+            // from HostName, whatever was chosen for the previous device.
+            this.NetworkInstallMode = IsOnLocalSubnet ? NetworkInstallModes.HostName : NetworkInstallModes.StaticIP;
 
             OnPropertyChanged(nameof(MacAddress));
             OnPropertyChanged(nameof(SerialNumber));

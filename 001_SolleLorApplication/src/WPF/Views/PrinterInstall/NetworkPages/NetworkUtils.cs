@@ -29,7 +29,8 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         {
             // With timeout set, the info page request is cancelled after 3 seconds; otherwise it
             // waits without a limit.
-            var token = timeout ? new CancellationTokenSource(TimeSpan.FromSeconds(3)).Token : new CancellationToken();
+            using var timeoutSource = timeout ? new CancellationTokenSource(TimeSpan.FromSeconds(3)) : null;
+            var token = timeoutSource?.Token ?? new CancellationToken();
             var info = await connection.TryGetInfoPageAsync(token);
             // A host with no info page, or one whose VID/PID has no registration, is not one of
             // these printers and yields null.
@@ -99,7 +100,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                     }
 
                     var address = range1.GetNext();
-                    currentRunning++;
+                    Interlocked.Increment(ref currentRunning);
                     // The counter is incremented first, so the new probe already holds its slot.
                     // The loop waits in 100 ms steps until a running probe frees one.
                     while (maxConcurrent < currentRunning)
@@ -110,7 +111,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
                     tasks.Add(Task.Run(async () =>
                     {
-                        ipScannedCount++;
+                        Interlocked.Increment(ref ipScannedCount);
                         // Any exception while probing one address is swallowed, so one bad host
                         // does not stop the sweep.
                         try
@@ -123,7 +124,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
                             trace.Info($"Constructed printer from IP successfully. [IP: {address}] [Printer: {printer}]");
                             onlineConnections(printer);
-                            printerFoundCount++;
+                            Interlocked.Increment(ref printerFoundCount);
                         }
                         catch
                         {
@@ -133,7 +134,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                             // Reported in finally, so progress advances for every address whether
                             // or not a printer answered.
                             ipsScanned.Report(Tuple.Create(ipScannedCount, printerFoundCount));
-                            currentRunning--;
+                            Interlocked.Decrement(ref currentRunning);
                             trace.Verbose($"{currentRunning}");
                         }
                     }));
@@ -212,7 +213,8 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             var printQueues = systemInfo.GetPrintQueueCollection();
             var connection = printer.Connection as TcpPrinterAPI;
             var info = await connection.TryGetInfoPageAsync(new System.Threading.CancellationToken());
-            var printQueue = printQueues.MatchDeviceNameOrIp(info.HostName, connection.ConnectionInfo.IpAddress);
+            // A printer with no info page, e.g. offline, is matched by its address alone.
+            var printQueue = printQueues.MatchDeviceNameOrIp(info?.HostName, connection.ConnectionInfo.IpAddress);
             printer.UpdatePrintQueue(printQueue);
         }
         /// <summary>

@@ -35,6 +35,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         private bool Disposed { get; set; }
         private Action ElapsedAction { get; }
         private Func<Task> ElapsedActionAsync { get; }
+        private object PollingLock { get; } = new object();
 
         public void Dispose()
         {
@@ -64,8 +65,13 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         {
             if (!Disposed)
             {
-                BackingTimer?.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
-                IsPolling = false;
+                // Under the lock, so a callback that is just finishing cannot re-arm the timer
+                // after it was stopped.
+                lock (PollingLock)
+                {
+                    BackingTimer?.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                    IsPolling = false;
+                }
             }
         }
 
@@ -90,9 +96,12 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             {
                 // Re-arms only while polling, so after Stop a callback that finishes does not
                 // schedule another run.
-                if (IsPolling)
+                lock (PollingLock)
                 {
-                    BackingTimer?.Change(Interval, System.Threading.Timeout.Infinite);
+                    if (IsPolling)
+                    {
+                        BackingTimer?.Change(Interval, System.Threading.Timeout.Infinite);
+                    }
                 }
             }
         }
@@ -105,9 +114,12 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             }
             finally
             {
-                if (IsPolling)
+                lock (PollingLock)
                 {
-                    BackingTimer?.Change(Interval, System.Threading.Timeout.Infinite);
+                    if (IsPolling)
+                    {
+                        BackingTimer?.Change(Interval, System.Threading.Timeout.Infinite);
+                    }
                 }
             }
         }

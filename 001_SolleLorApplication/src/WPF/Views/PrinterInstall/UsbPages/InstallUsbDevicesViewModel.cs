@@ -109,6 +109,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
         private void AcknowledgeOffline()
         {
             OfflinePrintersAcknowledged = true;
+            AcknowledgeOfflineCommand.RaiseCanExecuteChanged();
             FinishUsbInstallCommand.RaiseCanExecuteChanged();
         }
 
