@@ -63,7 +63,6 @@ namespace SolleLor.Tests.Install
 
                 Assert.Equal(ActionState.Cancelled, page.RetryState);
                 pages.Verify(p => p.NextPage(It.IsAny<bool>()), Times.Never);
-                server.Held = Task.CompletedTask;
                 held.SetResult(true);
                 Assert.True(await retry.ExecuteAsync(null));
                 pages.Verify(p => p.NextPage(false), Times.Once);
