@@ -54,7 +54,7 @@ namespace Operations.DotNet
             }
             catch (Exception ex)
             {
-                Trace.Warning(ExceptionMessage.Handled(ex, $"Exception encountered during .exe install process."));
+                Trace.Warning(ExceptionMessage.Handled(ex, "Exception encountered during .exe install process."));
                 progress.Report(InstallSoftwareProgress.InstallerFailed(ex.Message));
                 return false;
             }

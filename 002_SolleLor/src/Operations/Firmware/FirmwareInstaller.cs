@@ -68,12 +68,11 @@ namespace Operations.Firmware
                 // require a paper (USER) state but they do need a valid one.
                 await Printer.WaitForStatusAsync(SystemStatus.IDLE, 30 * 1000);
 
-                var expectedVersion = targetVersion;
                 var installedVersion = VersionChecker.GetVersion();
                 
                 // If the version is already equal or newer, no file is sent and the call counts as
                 // success.
-                if (ValidateVersion(expectedVersion, installedVersion, $"{VersionChecker.FirmwareTarget}"))
+                if (ValidateVersion(targetVersion, installedVersion, $"{VersionChecker.FirmwareTarget}"))
                 {
                     Trace.Info("Version was already up-to-date. Skipping");
                     progress?.Report(new InstallFirmwareProgress(UpdateStates.Done));
@@ -162,7 +161,7 @@ namespace Operations.Firmware
             {
                 // Every exception, cancellation included, is logged and reported as Error, and the
                 // method returns false rather than throwing.
-                Trace.Error(ExceptionMessage.Handled(e, $"Exception encountered while running firmware update installer."));
+                Trace.Error(ExceptionMessage.Handled(e, "Exception encountered while running firmware update installer."));
                 progress?.Report(new InstallFirmwareProgress(UpdateStates.Error));
                 return false;
             }
