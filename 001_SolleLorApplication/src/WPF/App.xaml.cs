@@ -15,13 +15,13 @@ namespace SolleLor.Application.WPF
         /// <summary>
         /// Without a trace, logging goes to a NullTracer and nothing is recorded.
         /// </summary>
-        internal App() : base()
+        internal App()
         {
             InitializeComponent();
             Trace = new NullTracer();
         }
 
-        internal App(ITrace trace) : base()
+        internal App(ITrace trace)
         {
             InitializeComponent();
             this.Trace = trace;
@@ -46,7 +46,7 @@ namespace SolleLor.Application.WPF
 
         private void HandleException(Exception e)
         {
-            Trace.Error( $"Unhandled exception encountered. Logging then shutting Installer." );
+            Trace.Error( "Unhandled exception encountered. Logging then shutting Installer." );
             Trace.Critical( ExceptionMessage.Fatal( e ) );
         }
 

@@ -19,7 +19,7 @@ namespace SolleLor.Application.WPF
         /// </summary>
         public static SingleInstanceManager GetInstance(string appName, Guid appGuid)
         {
-            var appMutex = new Mutex( false, $"{appName}:{appGuid.ToString()}" );
+            var appMutex = new Mutex( false, $"{appName}:{appGuid}" );
 
             bool owned;
             try

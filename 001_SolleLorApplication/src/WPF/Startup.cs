@@ -54,9 +54,9 @@ namespace SolleLor.Application.WPF
             string assyVersion = "SolleLor Version " + Assembly.GetExecutingAssembly().GetName().Version;
             // The rule line is the version text's length plus 18. That covers two 8-dash runs and
             // two spaces, e.g. a 30-character version gives 48 dashes.
-            string repeatable = Enumerable.Repeat("-", assyVersion.Length + 18).Aggregate<string>((a, b) => a + b);
-            string repStr = Enumerable.Repeat("-", 8).Aggregate<string>((a, b) => a + b);
-            trace.Info($"{Environment.NewLine}{repeatable}{Environment.NewLine}{repStr} {assyVersion} {repStr}{Environment.NewLine}{repeatable}");
+            string ruleLine = Enumerable.Repeat("-", assyVersion.Length + 18).Aggregate((a, b) => a + b);
+            string dashes = Enumerable.Repeat("-", 8).Aggregate((a, b) => a + b);
+            trace.Info($"{Environment.NewLine}{ruleLine}{Environment.NewLine}{dashes} {assyVersion} {dashes}{Environment.NewLine}{ruleLine}");
 
             trace.Info("ManifestFile: InstallerManifest.json");
             trace.Info($"Network Location: {fileLocations.NetworkLocation}");
@@ -72,9 +72,9 @@ namespace SolleLor.Application.WPF
             // The lock name is the OEM enum name plus ".Installer", e.g. "Syranex.Installer". A
             // null result means another instance holds it, so this one exits before creating a log
             // or an App.
-            var singular = SingleInstanceManager.GetInstance(oem.ToString() + ".Installer", new Guid("ba981164-9852-40a5-9ec5-dde8b1042d3d"));
+            var instanceGuard = SingleInstanceManager.GetInstance(oem.ToString() + ".Installer", new Guid("ba981164-9852-40a5-9ec5-dde8b1042d3d"));
             
-            if (singular == null)
+            if (instanceGuard == null)
                 return;
 
             // Tracing is created before the language, so SetupLanguage can log the cultures it
@@ -145,7 +145,7 @@ namespace SolleLor.Application.WPF
             {
                 // Runs on any exit from the outer try, so the next launch can take the instance
                 // lock.
-                singular.Dispose();
+                instanceGuard.Dispose();
             }
         }
 
@@ -205,9 +205,8 @@ namespace SolleLor.Application.WPF
             var appUri = ApplicationUri.TorlafenApplication("ptinstaller", null);
 
             //Add File listener
-            bool append = true;
             // Append mode keeps earlier runs in the same log file instead of truncating it.
-            Source.Listeners.Add(new ArchivableFileListener(appUri.LogPath, "ptinstaller.log", append));
+            Source.Listeners.Add(new ArchivableFileListener(appUri.LogPath, "ptinstaller.log", append: true));
 
             var tracer = new Tracer();
             tracer.AssociateSource(Source);

@@ -11,8 +11,7 @@ namespace SolleLor.Application.WPF
         public static Window GetWindowInstance(Type windowType)
         {
             var ctor = windowType.GetConstructor(new Type[] { });
-            Window result = (Window)ctor.Invoke(new object[] { });
-            return result;
+            return (Window)ctor.Invoke(new object[] { });
         }
     }
 }

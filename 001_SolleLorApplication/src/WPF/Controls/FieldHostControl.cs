@@ -23,10 +23,10 @@ namespace SolleLor.Application.WPF.Controls
 
             FieldHostControl hostControl = (FieldHostControl)d; //Will never fail, as the DP's owner type must be this.
             if (e.OldValue is FieldInfoObject oldFieldInfo)
-                oldFieldInfo.ErrorsUpdated -= hostControl.ErrorInfoCollection_CollectionChanged;
+                oldFieldInfo.ErrorsUpdated -= hostControl.FieldInfo_ErrorsUpdated;
             if (e.NewValue != null)
             {
-                hostControl.FieldInfo.ErrorsUpdated += hostControl.ErrorInfoCollection_CollectionChanged;
+                hostControl.FieldInfo.ErrorsUpdated += hostControl.FieldInfo_ErrorsUpdated;
             }
         }
 
@@ -45,12 +45,12 @@ namespace SolleLor.Application.WPF.Controls
         /// The template must contain a TextBlock named ErrorMessageDisplay whose Text is bound.
         /// Otherwise this throws.
         /// </summary>
-        private void ErrorInfoCollection_CollectionChanged(object sender, EventArgs args)
+        private void FieldInfo_ErrorsUpdated(object sender, EventArgs args)
         {
-            var textBoxHint = (TextBlock)Template.FindName("ErrorMessageDisplay", this);
+            var errorMessageDisplay = (TextBlock)Template.FindName("ErrorMessageDisplay", this);
             // Forces the binding to re-read its source, because the error list raises no property
             // change.
-            textBoxHint.GetBindingExpression(TextBlock.TextProperty).UpdateTarget();
+            errorMessageDisplay.GetBindingExpression(TextBlock.TextProperty).UpdateTarget();
         }
     }
 }

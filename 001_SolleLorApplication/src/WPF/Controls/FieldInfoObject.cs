@@ -21,9 +21,6 @@ namespace SolleLor.Application.WPF.Controls
             set => SetValue(FieldNameProperty, value);
         }
 
-
-        public FieldInfoObject() { }
-
         /// <summary>
         /// Protected, so only derived types can raise ErrorsUpdated.
         /// </summary>

@@ -34,9 +34,9 @@ namespace SolleLor.Application.WPF.Controls
         /// </summary>
         public MultiFieldInfoObject()
         {
-            ObservableCollection<ZohoFieldInfo> FieldInfoCollection = new();
-            FieldInfoCollection.CollectionChanged += Collection_CollectionChanged;
-            SetValue(FieldInfoCollectionPropertyKey, FieldInfoCollection);
+            ObservableCollection<ZohoFieldInfo> collection = new();
+            collection.CollectionChanged += Collection_CollectionChanged;
+            SetValue(FieldInfoCollectionPropertyKey, collection);
         }
         public ObservableCollection<ZohoFieldInfo> FieldInfoCollection => (ObservableCollection<ZohoFieldInfo>)GetValue(FieldInfoCollectionProperty);
 
@@ -50,7 +50,7 @@ namespace SolleLor.Application.WPF.Controls
             {
                 if (element is ZohoFieldInfo fieldInfo)
                 {
-                    fieldInfo.ErrorsUpdated += (object s, EventArgs a) => OnErrorsUpdated();
+                    fieldInfo.ErrorsUpdated += (s, a) => OnErrorsUpdated();
                 }
             }
         }

@@ -8,9 +8,9 @@ namespace SolleLor.Application.WPF.Controls
     public class SoftwareTitleInfo : DependencyObject
     {
         /// <summary>
-        /// The default is default(SoftwareTitle) until a value is set.
+        /// The default is None until a value is set.
         /// </summary>
-        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(nameof(Title), typeof(SoftwareTitle), typeof(SoftwareTitleInfo), new PropertyMetadata(default(SoftwareTitle)));
+        public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(nameof(Title), typeof(SoftwareTitle), typeof(SoftwareTitleInfo), new PropertyMetadata(SoftwareTitle.None));
 
         public static readonly DependencyProperty TitleStringProperty = DependencyProperty.Register(nameof(TitleString), typeof(string),
             typeof(SoftwareTitleInfo), new PropertyMetadata(""));

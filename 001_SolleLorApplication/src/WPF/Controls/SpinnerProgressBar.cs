@@ -70,7 +70,7 @@ namespace SolleLor.Application.WPF.Controls
         /// <summary>
         /// Initial delay in ms before the first highlight step.
         /// </summary>
-        private int MaxTime { get; } = 70;
+        private int InitialDelay { get; } = 70;
 
         private TextBlock PercentageText { get; set; }
 
@@ -137,7 +137,7 @@ namespace SolleLor.Application.WPF.Controls
             // highlight.
             if (bar.IsAnimating)
             {
-                bar.InProgressAnimation = new Timer(bar.InProgressAnimation_Elapsed, null, bar.MaxTime, Timeout.Infinite);
+                bar.InProgressAnimation = new Timer(bar.InProgressAnimation_Elapsed, null, bar.InitialDelay, Timeout.Infinite);
             }
             else
             {
@@ -285,10 +285,9 @@ namespace SolleLor.Application.WPF.Controls
             int numFilled;
             if (HasPercentage)
             {
-                var value = Percentage;
                 // For example, 0.456 rounds to 0.46, which becomes 46, and 46 / 10 gives 4 filled
                 // spokes. 1.0 fills all 10.
-                numFilled = (int)(Math.Round(value, 2) * 100) / (100 / 10);
+                numFilled = (int)(Math.Round(Percentage, 2) * 100) / (100 / 10);
             }
             else
             {

@@ -1,3 +1,4 @@
+using SolleLor.Application.WPF.Views.RegistrationPages;
 using System.Windows;
 
 namespace SolleLor.Application.WPF.Controls
@@ -13,7 +14,7 @@ namespace SolleLor.Application.WPF.Controls
         /// The default None stands for no error until a type is set.
         /// </summary>
         public static readonly DependencyProperty ErrorTypeProperty =
-            DependencyProperty.Register(nameof(ErrorType), typeof(SolleLor.Application.WPF.Views.RegistrationPages.ZohoErrorType), typeof(ZohoErrorMessage), new PropertyMetadata(SolleLor.Application.WPF.Views.RegistrationPages.ZohoErrorType.None));
+            DependencyProperty.Register(nameof(ErrorType), typeof(ZohoErrorType), typeof(ZohoErrorMessage), new PropertyMetadata(ZohoErrorType.None));
 
         /// <summary>
         /// The empty default keeps an unset message blank.
@@ -21,9 +22,9 @@ namespace SolleLor.Application.WPF.Controls
         public static readonly DependencyProperty ErrorMessageProperty =
             DependencyProperty.Register(nameof(ErrorMessage), typeof(string), typeof(ZohoErrorMessage), new PropertyMetadata(""));
 
-        public SolleLor.Application.WPF.Views.RegistrationPages.ZohoErrorType ErrorType
+        public ZohoErrorType ErrorType
         {
-            get => (SolleLor.Application.WPF.Views.RegistrationPages.ZohoErrorType)GetValue(ErrorTypeProperty);
+            get => (ZohoErrorType)GetValue(ErrorTypeProperty);
             set => SetValue(ErrorTypeProperty, value);
         }
 

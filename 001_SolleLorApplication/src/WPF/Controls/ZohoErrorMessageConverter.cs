@@ -75,7 +75,7 @@ namespace SolleLor.Application.WPF.Controls
                 }
                 // Mixed errors join the per-field messages, so two fields give "A, B". At least
                 // two entries exist here, so Aggregate never sees an empty list.
-                return fieldObjectsWithErrors.Select(f => GetErrorMessage(f.FieldName, f.Field.ErrorValue)).Aggregate((string s, string a) => { return s + ", " + a; });
+                return fieldObjectsWithErrors.Select(f => GetErrorMessage(f.FieldName, f.Field.ErrorValue)).Aggregate((s, a) => s + ", " + a);
             }
             else if (value is ZohoFieldInfo singleFieldObject)
             {
@@ -111,9 +111,8 @@ namespace SolleLor.Application.WPF.Controls
         /// </summary>
         private string GetErrorMessage(string fieldName, ZohoErrorType errorType)
         {
-            var type = errorType;
             // If the map holds duplicates, the first match wins.
-            var message = ErrorMessageMap.FirstOrDefault(error => error.ErrorType == type);
+            var message = ErrorMessageMap.FirstOrDefault(error => error.ErrorType == errorType);
             if (message != null)
             {
                 return string.Format(message.ErrorMessage, fieldName);

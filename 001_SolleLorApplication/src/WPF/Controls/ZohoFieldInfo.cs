@@ -43,16 +43,16 @@ namespace SolleLor.Application.WPF.Controls
 
                 // Only the new element keeps a handler, so its ErrorValue changes refresh the
                 // errors.
-                fieldInfoObject.FieldHandler = (fieldObject, propertChangedArgs) =>
-                    fieldInfoObject.Field_PropertyChanged(fieldObject, propertChangedArgs,fieldInfoObject);
+                fieldInfoObject.FieldHandler = (fieldObject, propertyChangedArgs) =>
+                    fieldInfoObject.Field_PropertyChanged(fieldObject, propertyChangedArgs,fieldInfoObject);
                 fieldInfoObject.Field.PropertyChanged += fieldInfoObject.FieldHandler;
             }
         }
 
-        private void Field_PropertyChanged(object fieldObject, PropertyChangedEventArgs propertChangedArgs, ZohoFieldInfo fieldInfo)
+        private void Field_PropertyChanged(object fieldObject, PropertyChangedEventArgs propertyChangedArgs, ZohoFieldInfo fieldInfo)
         {
             // Other property changes on the element are ignored.
-            if (propertChangedArgs.PropertyName == nameof(fieldInfo.Field.ErrorValue))
+            if (propertyChangedArgs.PropertyName == nameof(fieldInfo.Field.ErrorValue))
             {
                 OnErrorsUpdated();
             }

@@ -9,7 +9,7 @@ namespace SolleLor.Application.WPF.Controls
         /// Inherits means a value set on a container flows down to its descendants unless one sets
         /// its own value.
         /// </summary>
-        public static readonly DependencyProperty FieldInfoProperty = DependencyProperty.RegisterAttached("FieldInfo", typeof(ZohoFieldInfo), typeof(ZohoFormElements), new FrameworkPropertyMetadata((null), FrameworkPropertyMetadataOptions.Inherits));
+        public static readonly DependencyProperty FieldInfoProperty = DependencyProperty.RegisterAttached("FieldInfo", typeof(ZohoFieldInfo), typeof(ZohoFormElements), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
         public static ZohoFieldInfo GetFieldInfo(DependencyObject obj)
         {
             return (ZohoFieldInfo)obj.GetValue(FieldInfoProperty);

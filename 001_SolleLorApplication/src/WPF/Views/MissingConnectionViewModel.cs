@@ -31,9 +31,9 @@ namespace SolleLor.Application.WPF.Views
 
             // Retry and Close are disabled while a retry runs. Cancel always stays enabled so a
             // running retry can be stopped.
-            RetryCommand = new Torlafen.Common.UI.WPF.Command.Generic.AsyncCommand<object, bool>(Retry, (obj) => RetryState != Views.InstallPages.ActionState.InProgress);
+            RetryCommand = new Torlafen.Common.UI.WPF.Command.Generic.AsyncCommand<object, bool>(Retry, (obj) => RetryState != ActionState.InProgress);
             CancelCommand = new RelayCommand((obj) => Cancel());
-            CloseCommand = new RelayCommand((obj) => Shutdown(), (obj) => RetryState != Views.InstallPages.ActionState.InProgress);
+            CloseCommand = new RelayCommand((obj) => Shutdown(), (obj) => RetryState != ActionState.InProgress);
         }
 
         /// <summary>

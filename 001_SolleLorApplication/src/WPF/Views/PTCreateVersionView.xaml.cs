@@ -21,8 +21,7 @@ namespace SolleLor.Application.WPF.Views
         /// </summary>
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            var info = new ProcessStartInfo(e.Uri.AbsoluteUri);
-            Process.Start(info);
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
             e.Handled = true;
         }
     }

@@ -8,7 +8,7 @@ using SolleLor.Application.WPF.Properties;
 namespace SolleLor.Application.WPF.Views
 {
     /// <summary>
-    /// Interaction logic for SelectPrinterView.xaml
+    /// Interaction logic for SelectView.xaml
     /// </summary>
     public partial class SelectView : UserControl
     {
@@ -17,8 +17,7 @@ namespace SolleLor.Application.WPF.Views
             InitializeComponent();
 
             // Only cultures that have a Strings resource set are offered.
-            IEnumerable<CultureInfo> cultures = GetAvailableCultures();
-            Language_ComboBox.ItemsSource = cultures.ToArray();
+            Language_ComboBox.ItemsSource = GetAvailableCultures().ToArray();
             Language_ComboBox.SelectedItem = TranslationSource.Instance.CurrentCulture;
             // The handler is attached after SelectedItem is set, so the initial selection does not
             // re-apply the culture.

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace SolleLor.Application.WPF.Views
 {
     /// <summary>
-    /// Interaction logic for SetupPrinterView.xaml
+    /// Interaction logic for SetupView.xaml
     /// </summary>
     public partial class SetupView : UserControl
     {

@@ -3,12 +3,12 @@ using System.Windows.Controls;
 namespace SolleLor.Application.WPF.Views
 {
     /// <summary>
-    /// Interaction logic for SelectPrinterInstallationView.xaml
+    /// Interaction logic for PrinterInstallationTypeView.xaml
     /// </summary>
     public partial class PrinterInstallationTypeView : UserControl
     {
         /// <summary>
-        /// InitializeComponent loads the XAML; the class name differs from the file name.
+        /// InitializeComponent loads the XAML.
         /// </summary>
         public PrinterInstallationTypeView()
         {

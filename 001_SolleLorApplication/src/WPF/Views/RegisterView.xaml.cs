@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace SolleLor.Application.WPF.Views
 {
     /// <summary>
-    /// Interaction logic for TorlafenRegisterView.xaml
+    /// Interaction logic for RegisterView.xaml
     /// </summary>
     public partial class RegisterView : UserControl
     {

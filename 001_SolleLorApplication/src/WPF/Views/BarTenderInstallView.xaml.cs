@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace SolleLor.Application.WPF.Views
 {
     /// <summary>
-    /// Interaction logic for BartenderInstallView.xaml
+    /// Interaction logic for BarTenderInstallView.xaml
     /// </summary>
     public partial class BarTenderInstallView : UserControl
     {

@@ -5,7 +5,7 @@ using System.Windows.Input;
 namespace SolleLor.Application.WPF.Views
 {
     /// <summary>
-    /// Interaction logic for TorlafenRegistrationFormView.xaml
+    /// Interaction logic for RegisterFormView.xaml
     /// </summary>
     public partial class RegisterFormView : UserControl
     {
