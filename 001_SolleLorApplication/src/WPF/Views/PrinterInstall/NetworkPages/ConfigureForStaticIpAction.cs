@@ -27,7 +27,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         public IHaveNetworkConnection SourcePrinter { get; }
         public IHaveNetworkConnection ResultPrinter { get; }
 
-        public static async Task<ConfigureForStaticIpAction> Configure(IHaveNetworkConnection printer, ConstructorRegistry registry, ISystemInformation systeminfo, IPAddress staticIp,
+        public static async Task<ConfigureForStaticIpAction> Configure(IHaveNetworkConnection printer, ConstructorRegistry registry, ISystemInformation systemInfo, IPAddress staticIp,
             IPAddress subnetMask, IPAddress gatewayIp, ITrace trace, IProgress<SetStaticIpStates> progress, CancellationToken cancel)
         {
             try
@@ -75,7 +75,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                         return new ConfigureForStaticIpAction(false, printer, null);
                     }
 
-                    var foundPrinter = await NetworkUtils.ConstructIpPrinter(staticIp, registry, systeminfo.GetPrintQueueCollection(), false, trace);
+                    var foundPrinter = await NetworkUtils.ConstructIpPrinter(staticIp, registry, systemInfo.GetPrintQueueCollection(), false, trace);
                     // Anything that is not IHaveNetworkConnection, including null, keeps the loop
                     // going.
                     newPrinter = foundPrinter as IHaveNetworkConnection;
@@ -84,7 +84,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
                 // Some device answered at the address; this confirms it is the same physical
                 // printer.
-                if (!await ((ITorlafenPrinter)printer).PhysicalPrinterEquals((ITorlafenPrinter)newPrinter))
+                if (!await printer.PhysicalPrinterEquals(newPrinter))
                 {
                     trace.Warning($"Printer found at new IP was not the same as the old printer. [NewIP: {staticIp}] [OldIP: {oldConfig.IpAddress}]");
                     progress?.Report(SetStaticIpStates.WrongPrinter);
@@ -107,7 +107,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             }
             catch (TaskCanceledException)
             {
-                trace.Info($"Set to Static IP was cancelled.");
+                trace.Info("Set to Static IP was cancelled.");
                 progress?.Report(SetStaticIpStates.Cancelled);
                 return new ConfigureForStaticIpAction(false, printer, null);
             }

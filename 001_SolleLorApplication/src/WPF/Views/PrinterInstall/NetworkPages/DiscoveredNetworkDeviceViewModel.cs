@@ -24,8 +24,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         #region Constructors
 
         /// <summary>
-        /// Private: use BuildFromPrinterAsync so values are loaded before use. The printer must
-        /// also implement IDevice and ITorlafenPrinter, or the casts throw.
+        /// Private: use BuildFromPrinterAsync so values are loaded before use.
         /// </summary>
         private DiscoveredNetworkDeviceViewModel(IHaveNetworkConnection printer, ConstructorRegistry constructors, ISystemInformation systemInfo, ITrace trace)
         {
@@ -34,7 +33,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             SystemInfo = systemInfo;
             Trace = trace;
             // Set on the field so no change notification is raised during construction.
-            _canSendCommands = ((IDevice)Printer).DeviceInterface.CanSendCommands;
+            _canSendCommands = Printer.DeviceInterface.CanSendCommands;
         }
 
         #endregion Constructors
@@ -53,13 +52,13 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 // CanSendCommands and IsInstalled.
                 if (_printer != null)
                 {
-                    ((IDevice)_printer).StatusChanged -= Printer_StatusChanged;
-                    ((ITorlafenPrinter)_printer).PrintQueueUpdated -= Printer_PrintQueueUpdated;
+                    _printer.StatusChanged -= Printer_StatusChanged;
+                    _printer.PrintQueueUpdated -= Printer_PrintQueueUpdated;
                 }
 
                 _printer = value;
-                ((IDevice)_printer).StatusChanged += Printer_StatusChanged;
-                ((ITorlafenPrinter)_printer).PrintQueueUpdated += Printer_PrintQueueUpdated;
+                _printer.StatusChanged += Printer_StatusChanged;
+                _printer.PrintQueueUpdated += Printer_PrintQueueUpdated;
             }
         }
 
@@ -139,8 +138,8 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             }
         }
 
-        public bool IsInstalled => ((ITorlafenPrinter)Printer).PrintQueue != null;
-        public string QueueName => ((ITorlafenPrinter)Printer).PrintQueue?.Instance.QueueName;
+        public bool IsInstalled => Printer.PrintQueue != null;
+        public string QueueName => Printer.PrintQueue?.Instance.QueueName;
 
         private MacAddress _macAddress;
         public MacAddress MacAddress
@@ -192,7 +191,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 try
                 {
                     Trace.Verbose($"Comparing new printer. [Compare: {printer}] [Printer: {Printer}]");
-                    if (((ITorlafenPrinter)Printer).PhysicalPrinterEquals(printer).Result)
+                    if (Printer.PhysicalPrinterEquals(printer).Result)
                     {
                         Trace.Info($"Found match for printer. [Printer: {Printer}] [Compare: {printer}]");
                         Printer = printer as IHaveNetworkConnection;
@@ -221,7 +220,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             Task matchFoundTask = WaitForMatch(foundCancel.Token);
             // The flag is checked again because a match in the final callback can set it just as
             // the sweep task wins the race.
-            if (await Task.WhenAny(matchFoundTask, discoveringTask) == matchFoundTask | foundMatch)
+            if (await Task.WhenAny(matchFoundTask, discoveringTask) == matchFoundTask || foundMatch)
             {
                 await RefreshValuesAsync();
                 return true;
@@ -253,7 +252,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
             // A device answering at the host name must also be the same physical printer before it
             // replaces Printer.
-            if (await ((ITorlafenPrinter)Printer).PhysicalPrinterEquals(newPrinter))
+            if (await Printer.PhysicalPrinterEquals(newPrinter))
             {
                 Trace.Info($"Successfully found printer at hostname. [Printer: {newPrinter}]");
                 Printer = newPrinter as IHaveNetworkConnection;
@@ -292,11 +291,11 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         {
             try
             {
-                var setNetwork = Printer.NetworkSettings;
-                var networkConfig = await setNetwork.GetNetworkConfiguration(false);
+                var networkSettings = Printer.NetworkSettings;
+                var networkConfig = await networkSettings.GetNetworkConfiguration(false);
                 Trace.Info($"Setting printer to dynamic IP mode. [Printer: {Printer}] [NetworkConfig: {networkConfig}]");
                 // The dynamic config is derived from the current one, so other settings are kept.
-                if (!await setNetwork.SetNetworkConfiguration(networkConfig.GetDynamicConfig(), false))
+                if (!await networkSettings.SetNetworkConfiguration(networkConfig.GetDynamicConfig(), false))
                 {
                     Trace.Info("Failed to set network config to dynamic IP");
                     return SetDynamicIpStates.FailedToSet;
@@ -306,16 +305,16 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 await Task.Delay(5000);
 
                 //Update and see if still online
-                await ((IDevice)Printer).UpdateStatusAsync();
+                await Printer.UpdateStatusAsync();
                 // The connection still targets the old address. If the printer is offline there,
                 // it is reported as NewIpNotFound.
-                if (!((IDevice)Printer).IsOnline)
+                if (!Printer.IsOnline)
                 {
                     Trace.Info($"Printer no longer exists at the same IP address after setting dynamic. [Printer: {Printer}] [OldConfig: {networkConfig}]");
                     return SetDynamicIpStates.NewIpNotFound;
                 }
 
-                var newConfig = await setNetwork.GetNetworkConfiguration(false);
+                var newConfig = await networkSettings.GetNetworkConfiguration(false);
                 // Updated even on failure, so the view shows the mode the device actually reports.
                 DhcpMode = newConfig.DhcpMode;
                 // Only MdnsDhcp counts as success.
@@ -382,7 +381,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
         private void Printer_StatusChanged(object sender, EventArgs e)
         {
-            CanSendCommands = ((IDevice)Printer).DeviceInterface.CanSendCommands;
+            CanSendCommands = Printer.DeviceInterface.CanSendCommands;
         }
 
         private async Task RefreshValuesAsync()
@@ -401,14 +400,14 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
 
             // Host name and Bonjour name are only available for TCP connections. For any other
             // connection they keep their previous values.
-            if (((ITorlafenPrinter)printer).Connection is TcpPrinterAPI tcp)
+            if (printer.Connection is TcpPrinterAPI tcp)
             {
                 DeviceName = tcp.CachedInfoPage.Value.HostName;
                 BonjourName = $"{DeviceName}.local";
             }
 
-            SerialNumber = await ((ITorlafenPrinter)printer).DeviceInfo.GetDeviceSerialNumber(true);
-            Description = (await ((ITorlafenPrinter)printer).DeviceInfo.GetDescriptionAsync(true)).Text;
+            SerialNumber = await printer.DeviceInfo.GetDeviceSerialNumber(true);
+            Description = (await printer.DeviceInfo.GetDescriptionAsync(true)).Text;
         }
 
         #endregion Private Methods

@@ -64,29 +64,29 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             };
 
             this.RescanCommand = new RelayCommand(
-            execute: (obj) => TryScanNetworkDevices(),
-            canExecute: (obj) => !this.IsScanning);
+            execute: _ => TryScanNetworkDevices(),
+            canExecute: _ => !this.IsScanning);
 
             this.CancelScanCommand = new RelayCommand(
-                execute: (obj) => this.CancelScan(),
-                canExecute: (obj) => this.IsScanning);
+                execute: _ => this.CancelScan(),
+                canExecute: _ => this.IsScanning);
 
             this.InstallDeviceCommand = new RelayCommand<DiscoveredNetworkDeviceViewModel>(
                 execute: RequestDeviceInstall);
 
             this.InstallStaticViaUsbCommand = new RelayCommand(
-                execute: (obj) =>
+                execute: _ =>
                 {
                     this.StaticViaUsb.Start();
                     this.OnPage = InstallNetworkDevicesPages.StaticViaUsb;
                 });
 
             this.SelectDifferentTypeCommand = new RelayCommand(
-                execute: (obj) => this.Navigator.PreviousPage(false));
+                execute: _ => this.Navigator.PreviousPage(false));
 
             this.ContinueCommand = new RelayCommand(
-                execute: (obj) => navigator.NextPage(false),
-                canExecute: (obj) => !this.IsScanning);
+                execute: _ => navigator.NextPage(false),
+                canExecute: _ => !this.IsScanning);
 
             // Starts scanning as soon as the page is constructed, after the commands the scan
             // notifies exist. The user does not have to press Rescan.
@@ -265,7 +265,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 // change what gets scanned.
                 var ipRange = IpAddressCollection.Parse(this.IpRangeString);
                 // Summed in long because one segment's address count can exceed int range.
-                this.ScanningTotalIps = ipRange.Segments.Sum(ip => ip.RangeCount());
+                this.ScanningTotalIps = ipRange.Segments.Sum(segment => segment.RangeCount());
 
                 // This lambda is async void and nothing awaits it. The catch keeps a failure from
                 // escaping with no caller to observe it. It may also still be running after the
@@ -297,7 +297,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                     }
                     catch (Exception e)
                     {
-                        this.Trace.Warning(ExceptionMessage.Handled(e, $"Printer could not be added to discovered device collection"));
+                        this.Trace.Warning(ExceptionMessage.Handled(e, "Printer could not be added to discovered device collection"));
                     }
                 };
 

@@ -123,7 +123,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         internal abstract void Cancel();
         internal abstract void InstallPrinter();
 
-        private async Task<bool> SetDescriptionAsync(object a)
+        private async Task<bool> SetDescriptionAsync(object parameter)
         {
             if (IsSettingDescription)
             {

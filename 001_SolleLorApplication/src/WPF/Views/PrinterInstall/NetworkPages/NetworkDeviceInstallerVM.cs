@@ -183,8 +183,8 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                         // Disable the advanced printing features. This will restrict the use of transparent PDFs
                         // sending through Chromium browsers (Chrome, Edge, Chromium), and also prevent the use of
                         // other proprietary file types, like .one which is the OneNote file type.
-                        var dashboard = new Torlafen.SystemPrinter.QueueSettings(Device.Printer.PrintQueue.Instance);
-                        var printerAttributes = dashboard.GetAttributes();
+                        var queueSettings = new Torlafen.SystemPrinter.QueueSettings(Device.Printer.PrintQueue.Instance);
+                        var printerAttributes = queueSettings.GetAttributes();
                         // Attributes are written only when the feature is on, so a queue that
                         // already has it off is left alone.
                         if (printerAttributes.AdvancedPrintingFeaturesEnabled)
@@ -194,7 +194,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                                 $" [CurrentValue: {printerAttributes.ToRegistryValue():X}]" +
                                 $" [Target: {newAttributes.ToRegistryValue():X}]" +
                                 $" [PrintQueue: {Device.Printer.PrintQueue}]");
-                            dashboard.SetAttributes(newAttributes);
+                            queueSettings.SetAttributes(newAttributes);
                         }
                     }
                     catch (Exception e)

@@ -22,7 +22,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             {
                 try
                 {
-                    using var pinger = new System.Net.NetworkInformation.Ping();
+                    using var pinger = new Ping();
                     var reply = await pinger.SendPingAsync(ip, timeout: 2000);
                     return reply.Status == IPStatus.Success;
                 }

@@ -60,7 +60,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             IProgress<Tuple<int, int>> ipsScanned,
             IpAddressCollection range,
             ConstructorRegistry registrations,
-            ISystemInformation registryManager,
+            ISystemInformation systemInfo,
             CancellationToken token,
             ITrace trace)
         {
@@ -79,7 +79,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 throw new ArgumentNullException(nameof(trace));
             }
 
-            var printQueues = registryManager.GetPrintQueueCollection();
+            var printQueues = systemInfo.GetPrintQueueCollection();
             ThreadPool.GetAvailableThreads(out var workerThreads, out var completionPortThreads);
             // Concurrent probes are capped at half the smaller free thread count. Example: 2047
             // free workers and 1000 free completion ports allow 500 probes at once.
@@ -90,23 +90,22 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             int ipScannedCount = 0;
             int printerFoundCount = 0;
             var tasks = new List<Task>();
-            foreach (var range1 in range.Segments)
+            foreach (var segment in range.Segments)
             {
-                while (range1.HasNext())
+                while (segment.HasNext())
                 {
                     if (token.IsCancellationRequested)
                     {
                         throw new OperationCanceledException(token);
                     }
 
-                    var address = range1.GetNext();
+                    var address = segment.GetNext();
                     Interlocked.Increment(ref currentRunning);
                     // The counter is incremented first, so the new probe already holds its slot.
                     // The loop waits in 100 ms steps until a running probe frees one.
                     while (maxConcurrent < currentRunning)
                     {
                         await Task.Delay(100);
-                        continue;
                     }
 
                     tasks.Add(Task.Run(async () =>
@@ -180,12 +179,12 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             if (ipAdressBytes.Length != subnetMaskBytes.Length)
                 throw new ArgumentException( $"Lengths of IP address {ipAdressBytes.Length} and subnet mask {subnetMaskBytes.Length} do not match.");
 
-            byte[] broadcastAddress = new byte[ipAdressBytes.Length];
-            for (int i = 0; i < broadcastAddress.Length; i++)
+            byte[] networkAddress = new byte[ipAdressBytes.Length];
+            for (int i = 0; i < networkAddress.Length; i++)
             {
-                broadcastAddress[i] = (byte)(ipAdressBytes[i] & (subnetMaskBytes[i]));
+                networkAddress[i] = (byte)(ipAdressBytes[i] & (subnetMaskBytes[i]));
             }
-            return new IPAddress(broadcastAddress);
+            return new IPAddress(networkAddress);
         }
         public static IPAddress GetSubnetMask()
         {
@@ -193,18 +192,18 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
             return GetLocalIpAddress()?.IPv4Mask;
         }
         /// <summary>
-        /// The extension target is compared with address under a single mask. The result is true
+        /// The extension target is compared with otherAddress under a single mask. The result is true
         /// only when both network addresses match, and false when either address is null.
         /// </summary>
-        public static bool IsInSameSubnet(this IPAddress address2, IPAddress address, IPAddress subnetMask)
+        public static bool IsInSameSubnet(this IPAddress address, IPAddress otherAddress, IPAddress subnetMask)
         {
-            if (address == null || address2 == null)
+            if (otherAddress == null || address == null)
             {
                 return false;
             }
 
-            var network1 = address.GetNetworkAddress(subnetMask);
-            var network2 = address2.GetNetworkAddress(subnetMask);
+            var network1 = otherAddress.GetNetworkAddress(subnetMask);
+            var network2 = address.GetNetworkAddress(subnetMask);
 
             return network1.Equals(network2);
         }
@@ -212,7 +211,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
         {
             var printQueues = systemInfo.GetPrintQueueCollection();
             var connection = printer.Connection as TcpPrinterAPI;
-            var info = await connection.TryGetInfoPageAsync(new System.Threading.CancellationToken());
+            var info = await connection.TryGetInfoPageAsync(new CancellationToken());
             // A printer with no info page, e.g. offline, is matched by its address alone.
             var printQueue = printQueues.MatchDeviceNameOrIp(info?.HostName, connection.ConnectionInfo.IpAddress);
             printer.UpdatePrintQueue(printQueue);
@@ -281,12 +280,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 }
             }
 
-            if (mostSuitableIp is null)
-            {
-                // Can't find a suitable IP. (No IPv4 found that is Up, receiving data, etc)
-                return null;
-            }
-
+            // Null when no suitable IP was found. (No IPv4 found that is Up, receiving data, etc)
             return mostSuitableIp;
         }
     }

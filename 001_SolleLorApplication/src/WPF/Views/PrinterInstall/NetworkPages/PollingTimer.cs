@@ -10,7 +10,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
     /// </summary>
     public class PollingTimer : IDisposable
     {
-        private System.Threading.WaitHandle DisposalWaitHandle { get; } = new EventWaitHandle(false, EventResetMode.ManualReset);
+        private WaitHandle DisposalWaitHandle { get; } = new EventWaitHandle(false, EventResetMode.ManualReset);
 
         public PollingTimer(string name, Action elapsedAction, int interval)
         {
@@ -57,7 +57,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 IsPolling = true;
                 // Due time 0 runs the first callback at once, and an infinite period keeps the
                 // timer one-shot.
-                BackingTimer.Change(0, System.Threading.Timeout.Infinite);
+                BackingTimer.Change(0, Timeout.Infinite);
             }
         }
 
@@ -69,7 +69,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 // after it was stopped.
                 lock (PollingLock)
                 {
-                    BackingTimer?.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                    BackingTimer?.Change(Timeout.Infinite, Timeout.Infinite);
                     IsPolling = false;
                 }
             }
@@ -100,7 +100,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 {
                     if (IsPolling)
                     {
-                        BackingTimer?.Change(Interval, System.Threading.Timeout.Infinite);
+                        BackingTimer?.Change(Interval, Timeout.Infinite);
                     }
                 }
             }
@@ -118,7 +118,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.NetworkPages
                 {
                     if (IsPolling)
                     {
-                        BackingTimer?.Change(Interval, System.Threading.Timeout.Infinite);
+                        BackingTimer?.Change(Interval, Timeout.Infinite);
                     }
                 }
             }

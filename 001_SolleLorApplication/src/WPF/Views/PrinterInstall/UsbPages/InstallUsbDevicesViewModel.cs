@@ -50,7 +50,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
         private INavigatePages Navigator { get; }
         private IPrinterCollection Printers { get; }
         private PollingTimer RefreshPolling { get; }
-        private Torlafen.Common.Logging.ITrace Trace { get; }
+        private ITrace Trace { get; }
         public ICommand AcknowledgeOfflineCommand { get; }
         public ICommand FinishUsbInstallCommand { get; }
 
@@ -155,7 +155,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
                     if (attr.AdvancedPrintingFeaturesEnabled)
                     {
                         PrinterAdvancedAttribute targetAttr = attr.WithAdvancedPrintingFeatures(false);
-                        Trace.Info($"Advanced printing features were enabled. Disabling now." +
+                        Trace.Info("Advanced printing features were enabled. Disabling now." +
                             $" [CurrentValue: {attr.ToRegistryValue():X}]" +
                             $" [Target: {targetAttr.ToRegistryValue():X}]" +
                             $" [PrintQueue: {printer.PrintQueue}]");
@@ -171,12 +171,12 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
             InstallStatus = GetStatus();
         }
 
-        private void Printers_PrinterRemoved(object sender, ITorlafenPrinter e)
+        private void Printers_PrinterRemoved(object sender, ITorlafenPrinter printer)
         {
             Interaction.Dispatch(() =>
             {
                 // Matched by reference. If nothing matches, Remove(null) just returns false.
-                var usbPrinterVM = InstalledPrinters.FirstOrDefault(u => u.Printer == e);
+                var usbPrinterVM = InstalledPrinters.FirstOrDefault(u => u.Printer == printer);
                 InstalledPrinters.Remove(usbPrinterVM);
             });
             InstallStatus = GetStatus();

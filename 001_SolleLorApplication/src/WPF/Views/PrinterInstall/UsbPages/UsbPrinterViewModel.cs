@@ -15,7 +15,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
         public UsbPrinterViewModel(ITorlafenPrinter printer)
         {
             Printer = printer;
-            Printer.OnlineStatusChanged += Connection_OnlineStatusChanged;
+            Printer.OnlineStatusChanged += Printer_OnlineStatusChanged;
         }
 
         #endregion Constructors
@@ -33,7 +33,7 @@ namespace SolleLor.Application.WPF.Views.PrinterInstall.UsbPages
 
         #region Event Handlers
 
-        private void Connection_OnlineStatusChanged(object sender, bool e)
+        private void Printer_OnlineStatusChanged(object sender, bool e)
         {
             OnPropertyChanged(nameof(IsOnline));
         }
