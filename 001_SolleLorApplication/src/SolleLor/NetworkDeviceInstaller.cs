@@ -40,22 +40,22 @@ namespace SolleLor
             {
                 try
                 {
-                    var localIp = await hostName.ResolveIpAddress();
+                    var resolvedIp = await hostName.ResolveIpAddress();
 
-                    if (localIp == null)
+                    if (resolvedIp == null)
                     {
                         return false;
                     }
 
-                    if (!localIp.Equals(expectedIp))
+                    if (!resolvedIp.Equals(expectedIp))
                     {
-                        Trace.Warning($"Discovered IP from hostname query but it did not match expected. [IP: {localIp}] " +
+                        Trace.Warning($"Discovered IP from hostname query but it did not match expected. [IP: {resolvedIp}] " +
                             $"[Expected: {expectedIp}]");
 
                         return false;
                     }
 
-                    Trace.Info($"Discovered matching IP from hostname query. [IP: {localIp}] [Retries: {retries}]");
+                    Trace.Info($"Discovered matching IP from hostname query. [IP: {resolvedIp}] [Retries: {retries}]");
                 }
                 catch (SocketException se)
                 {
@@ -68,12 +68,12 @@ namespace SolleLor
                 catch (Exception e)
                 {
                     // unexpected failure, log it as a warning
-                    this.Trace.Warning(ExceptionMessage.Handled(e, $"Unexpected exception in host name ping."));
+                    this.Trace.Warning(ExceptionMessage.Handled(e, "Unexpected exception in host name ping."));
                     return false;
                 }
             }
 
-            Trace.Info($"Host name resolved successfully.");
+            Trace.Info("Host name resolved successfully.");
 
             return true;
         }
@@ -93,13 +93,13 @@ namespace SolleLor
 
             // Only PrinterDriverInfo can report an installed version. Other driver infos skip the
             // update.
-            if (driverInfo is PrinterDriverInfo invariantInfo)
+            if (driverInfo is PrinterDriverInfo printerDriverInfo)
             {
-                var targetVersion = invariantInfo.GetDriverVersion();
+                var installedVersion = printerDriverInfo.GetDriverVersion();
 
                 // A missing installed version is treated like an older one, and the driver is
                 // added from the store.
-                if (targetVersion == null || targetVersion < latestStoreEntry.Version)
+                if (installedVersion == null || installedVersion < latestStoreEntry.Version)
                 {
                     try
                     {

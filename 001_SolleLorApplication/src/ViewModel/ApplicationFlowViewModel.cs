@@ -503,11 +503,11 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 MissingConnection = new MissingConnectionViewModel(FileStore.GetManifestFileObject(), oldPage, this,
                     Oem,
                     ShutdownService, Trace);
-                MissingConnection.DownloadComplete += (s, a) =>
+                MissingConnection.DownloadComplete += (s, package) =>
                 {
                     // A successful retry replaces Manifest, so the Choose page created after it
                     // sees the downloaded data.
-                    Manifest = ManifestParser.ParseManifest(a);
+                    Manifest = ManifestParser.ParseManifest(package);
                 };
                 CurrentPage = MissingConnection;
                 break; //end case 'MissingConnection'

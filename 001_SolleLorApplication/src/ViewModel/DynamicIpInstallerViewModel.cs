@@ -92,7 +92,6 @@ namespace SolleLor.Application.ViewModel
 
         internal override void Cancel()
         {
-            return;
         }
 
         internal override void InstallPrinter()

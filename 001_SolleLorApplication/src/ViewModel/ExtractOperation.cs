@@ -22,7 +22,7 @@ namespace SolleLor.Application.ViewModel
         /// <summary>
         /// Example: entries "a" at 250 and "b" at 50 give 300.
         /// </summary>
-        public long BytesTransferred => BytesTransferredByEntry.Values.ToList().Sum();
+        public long BytesTransferred => BytesTransferredByEntry.Values.Sum();
         private Dictionary<string, long> BytesTransferredByEntry { get; } = new Dictionary<string, long>();
         public long TotalBytesToTransfer { get => _totalBytesToTransfer; set { _totalBytesToTransfer = value; OnPropertyChanged(nameof(TotalBytesToTransfer)); } }
 

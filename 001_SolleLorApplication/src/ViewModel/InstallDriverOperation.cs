@@ -12,7 +12,7 @@ namespace SolleLor.Application.ViewModel
     public class InstallDriverOperation :
         Operation, IProgress<InstallDriverProgress>
     {
-        private Version _installedversion;
+        private Version _installedVersion;
         private InstallDriverEvent _installState;
 
         public InstallDriverOperation(PrinterModel model, int relativeLength) : base("Install Driver", relativeLength)
@@ -22,10 +22,10 @@ namespace SolleLor.Application.ViewModel
 
         public Version InstalledVersion
         {
-            get => _installedversion;
+            get => _installedVersion;
             set
             {
-                _installedversion = value;
+                _installedVersion = value;
 
                 OnPropertyChanged(nameof(InstalledVersion));
             }

@@ -12,7 +12,7 @@ namespace SolleLor.Application.ViewModel
     public class InstallSoftwareOperation : Operation, IProgress<InstallSoftwareProgress>
     {
         private string _errorMessage;
-        private Version _installedversion;
+        private Version _installedVersion;
         private InstallSoftwareEvent _installSoftwareEvent;
         private Version _targetVersion;
 
@@ -28,10 +28,10 @@ namespace SolleLor.Application.ViewModel
 
         public Version InstalledVersion
         {
-            get => _installedversion;
+            get => _installedVersion;
             set
             {
-                _installedversion = value;
+                _installedVersion = value;
 
                 OnPropertyChanged(nameof(InstalledVersion));
             }

@@ -20,15 +20,15 @@ namespace SolleLor.Application.ViewModel
 
             foreach (var operation in BackingOperations)
             {
-                operation.PropertyChanged += (s, a) =>
+                operation.PropertyChanged += (s, e) =>
                 {
                     // ActiveOperation is not cleared when that step finishes or fails. It changes
                     // only when another step enters InProgress.
-                    if (a.PropertyName == nameof(operation.State) && operation.State == ActionState.InProgress)
+                    if (e.PropertyName == nameof(operation.State) && operation.State == ActionState.InProgress)
                     {
                         ActiveOperation = operation;
                     }
-                    else if (a.PropertyName == nameof(operation.ProgressPercentage))
+                    else if (e.PropertyName == nameof(operation.ProgressPercentage))
                     {
                         OnPropertyChanged(nameof(TotalProgress));
                     }

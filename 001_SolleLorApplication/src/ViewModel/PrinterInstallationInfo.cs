@@ -80,10 +80,7 @@ namespace SolleLor.Application.ViewModel
             // TryAddTitle skipped.
             foreach (var dependency in manifest.GetDotNetDependencies(software))
             {
-                var d = new DotNetInformation(dependency);
-                PostPrinterComponentList.Add(
-                    d
-                );
+                PostPrinterComponentList.Add(new DotNetInformation(dependency));
             }
 
             bool getHasBartender()
@@ -149,7 +146,7 @@ namespace SolleLor.Application.ViewModel
         /// first enabled printer whose CodeName equals the enum name of Model, or null when none
         /// matches.
         /// </summary>
-        public async Task<ITorlafenPrinter?> GetInstalledPrintersAsync()
+        public async Task<ITorlafenPrinter?> GetInstalledPrinterAsync()
         {
             await Printers.RefreshAllPrintersAsync();
             return Printers.GetCollection().FirstOrDefault(p => p.CodeName == Model.ToString() && p.CurrentState != SystemStatus.Disabled);
@@ -168,13 +165,13 @@ namespace SolleLor.Application.ViewModel
         /// </summary>
         private void TryAddTitle(SoftwareTitle title)
         {
-            var sInfo = SoftwareCatalog.FromTitle(title);
-            if (sInfo == null)
+            var softwareInfo = SoftwareCatalog.FromTitle(title);
+            if (softwareInfo == null)
             {
                 return;
             }
 
-            PostPrinterComponentList.Add(sInfo);
+            PostPrinterComponentList.Add(softwareInfo);
         }
     }
 }

@@ -88,9 +88,9 @@ namespace SolleLor.Application.ViewModel
       });
       ReturnToDevicesCommand = new RelayCommand(_ =>
       {
-        // Cancel is null until SetUsbStaticIp has run once. Leaving while that is running cancels
+        // CancelSource is null until SetUsbStaticIp has run once. Leaving while that is running cancels
         // its token.
-        this.Cancel?.Cancel();
+        this.CancelSource?.Cancel();
         ReturnToDevices?.Invoke(this, new EventArgs());
       });
       ContinueCommand = new RelayCommand(_ =>
@@ -238,7 +238,7 @@ namespace SolleLor.Application.ViewModel
 
     #region Private Properties
 
-    private CancellationTokenSource? Cancel { get; set; } = null;
+    private CancellationTokenSource? CancelSource { get; set; }
 
     private NetworkConfiguration RecentNetworkConfig
     {
@@ -313,7 +313,7 @@ namespace SolleLor.Application.ViewModel
     private static IPAddress? CoerceBadIp(IPAddress? ip)
     {
       if (ip is null) { return null; }
-      if (ip.Equals(IPAddress.Parse("255.255.255.255"))) { return null; }
+      if (ip.Equals(IPAddress.Broadcast)) { return null; }
       return ip;
     }
 
@@ -423,17 +423,17 @@ namespace SolleLor.Application.ViewModel
       {
         Page = StaticIpViaUSBPages.SettingStaticIp;
         var ip = StaticIpSettings.IpAddress;
-        var sub = StaticIpSettings.SubnetMask;
-        var gat = StaticIpSettings.GatewayIp;
+        var mask = StaticIpSettings.SubnetMask;
+        var gateway = StaticIpSettings.GatewayIp;
 
         // Progress<T> captures the synchronization context at construction, so SetStaticState is
         // updated on the thread that created it.
         var progress = new Progress<SetStaticIpStates>();
-        progress.ProgressChanged += (s, a) => { this.SetStaticState = a; };
+        progress.ProgressChanged += (s, state) => { this.SetStaticState = state; };
 
         // A new source for every attempt. ReturnToDevicesCommand cancels the most recent one.
-        Cancel = new CancellationTokenSource();
-        var result = await ConfigureForStaticIpAction.Configure(UsbPrinter, Constructors, SystemInfo, ip, sub, gat, Trace, progress, Cancel.Token);
+        CancelSource = new CancellationTokenSource();
+        var result = await ConfigureForStaticIpAction.Configure(UsbPrinter, Constructors, SystemInfo, ip, mask, gateway, Trace, progress, CancelSource.Token);
 
         if (result.Success)
         {

@@ -57,9 +57,9 @@ namespace SolleLor.Application.ViewModel
             SetPrinterStaticIpCommand = new AsyncCommand<object, bool>(SetPrinterStatic, (_) =>
             {
                 var current = Device.RecentConfig;
-                var temp = StaticIpSettings.GetNetworkConfig(current);
+                var requestedConfig = StaticIpSettings.GetNetworkConfig(current);
 
-                return !StaticIpSettings.HasErrors && !current.Equals(temp);
+                return !StaticIpSettings.HasErrors && !current.Equals(requestedConfig);
             });
         }
 
@@ -149,7 +149,7 @@ namespace SolleLor.Application.ViewModel
             // Checked again here because the command can run without a fresh CanExecute query.
             if (StaticIpSettings.HasErrors)
             {
-                Trace.Warning($"Static IP settings have errors. Cannot set printer to static with these settings.");
+                Trace.Warning("Static IP settings have errors. Cannot set printer to static with these settings.");
                 return false;
             }
 
@@ -165,7 +165,7 @@ namespace SolleLor.Application.ViewModel
                 var progress = new Progress<SetStaticIpStates>();
                 // Progress<T> posts each report to the context that created it, so SetStaticState
                 // changes on the thread that started this method.
-                progress.ProgressChanged += (_, a) => SetStaticState = a;
+                progress.ProgressChanged += (_, state) => SetStaticState = state;
 
                 var result = await Device.SetPrinterToStaticIpAsync(ip, mask, gateway, progress, CancelSource.Token);
                 // On failure the user returns to the edit page to correct the settings.

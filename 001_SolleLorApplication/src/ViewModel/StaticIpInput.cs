@@ -26,7 +26,7 @@ namespace SolleLor.Application.ViewModel
             {
                 // On success the text is replaced by the parsed address's own form. On failure the
                 // raw text is kept for editing and GatewayIp becomes null.
-                GatewayIp = ValidatAndCoerceeIpString(nameof(GatewayIpSetting), value);
+                GatewayIp = ValidateAndCoerceIpString(nameof(GatewayIpSetting), value);
                 _gatewayIp = GatewayIp?.ToString() ?? value;
                 OnPropertyChanged();
             }
@@ -39,7 +39,7 @@ namespace SolleLor.Application.ViewModel
             get => _userIp;
             set
             {
-                IpAddress = ValidatAndCoerceeIpString(nameof(IpAddressSetting), value);
+                IpAddress = ValidateAndCoerceIpString(nameof(IpAddressSetting), value);
                 _userIp = IpAddress?.ToString() ?? value;
                 OnPropertyChanged();
             }
@@ -50,7 +50,7 @@ namespace SolleLor.Application.ViewModel
             get => _subnetMask;
             set
             {
-                SubnetMask = ValidatAndCoerceeIpString(nameof(SubnetMaskSetting), value);
+                SubnetMask = ValidateAndCoerceIpString(nameof(SubnetMaskSetting), value);
                 _subnetMask = SubnetMask?.ToString() ?? value;
                 OnPropertyChanged();
             }
@@ -80,13 +80,13 @@ namespace SolleLor.Application.ViewModel
         /// Errors from the previous value are cleared first. Each failed check then adds its own
         /// error, and null is returned unless all checks pass and the text parses.
         /// </summary>
-        private IPAddress ValidatAndCoerceeIpString(string name, string ipAddress)
+        private IPAddress ValidateAndCoerceIpString(string name, string ipAddress)
         {
             ErrorProvider.ClearErrors(name);
 
             var emptyInput = string.IsNullOrEmpty(ipAddress);
             var invalidChars = !ipAddress.All(c => char.IsDigit(c) || c == '.');
-            var wrongSectionCount = ipAddress.Split('.').Count() is 4;
+            var hasFourSections = ipAddress.Split('.').Count() is 4;
 
             if (emptyInput)
                 ErrorProvider.AddError(name, InputErrors.EmptyInput);
@@ -94,10 +94,10 @@ namespace SolleLor.Application.ViewModel
                 ErrorProvider.AddError(name, InputErrors.InvalidCharacter);
             // Added when the text does not split into exactly four dot-separated parts, e.g.
             // "10.0.1".
-            if (!wrongSectionCount)
+            if (!hasFourSections)
                 ErrorProvider.AddError(name, InputErrors.WrongSectionCount);
 
-            var valid = emptyInput is false && invalidChars is false && wrongSectionCount is true;
+            var valid = emptyInput is false && invalidChars is false && hasFourSections is true;
             if (valid)
             {
                 try

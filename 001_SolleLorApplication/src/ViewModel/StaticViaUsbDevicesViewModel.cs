@@ -30,7 +30,7 @@ namespace SolleLor.Application.ViewModel
 
     private List<ITorlafenPrinter> MaintainedList { get; } = new List<ITorlafenPrinter>();
 
-    private SetupStaticIpOverUsbViewModel? _installPrinter;
+    private SetupStaticIpOverUsbViewModel? _installingPrinter;
 
     #region Events
 
@@ -56,7 +56,7 @@ namespace SolleLor.Application.ViewModel
       Printers.PrinterRemoved += Printers_PrinterRemoved;
 
       // Calls RefreshPrinters every 1000 ms between Start and Stop.
-      RefreshPolling = new PollingTimer("Static Over USB Enum", (Func<Task>)RefreshPrinters, 1000);
+      RefreshPolling = new PollingTimer("Static Over USB Enum", RefreshPrinters, 1000);
 
       NetworkDiscoveryEnumCommand = new RelayCommand((obj) =>
       {
@@ -112,15 +112,15 @@ namespace SolleLor.Application.ViewModel
     {
       get
       {
-        return _installPrinter;
+        return _installingPrinter;
       }
       set
       {
         // Moves the ReturnToDevices subscription to the new installer, so a replaced installer no
         // longer reaches ReturnToUsbDevices.
-        if(_installPrinter is not null) { _installPrinter.ReturnToDevices -= ReturnToUsbDevices; }
-        _installPrinter = value;
-        if(_installPrinter is not null) { _installPrinter.ReturnToDevices += ReturnToUsbDevices; }
+        if(_installingPrinter is not null) { _installingPrinter.ReturnToDevices -= ReturnToUsbDevices; }
+        _installingPrinter = value;
+        if(_installingPrinter is not null) { _installingPrinter.ReturnToDevices += ReturnToUsbDevices; }
         OnPropertyChanged(nameof(InstallingPrinter));
       }
     }
@@ -203,7 +203,7 @@ namespace SolleLor.Application.ViewModel
       }
       catch (Exception ex)
       {
-        Trace.Error(ExceptionMessage.Handled(ex, $"Unexpected exception when handling status change"));
+        Trace.Error(ExceptionMessage.Handled(ex, "Unexpected exception when handling status change"));
       }
     }
 
@@ -214,7 +214,7 @@ namespace SolleLor.Application.ViewModel
         if (printer.Connection is not UsbPrinterApi) { return; }
         // Subscribed before the online check, so a printer that is offline now is added once it
         // comes online.
-        printer.OnlineStatusChanged += (s, a) => { Printer_OnlineStatusChanged(printer, a); };
+        printer.OnlineStatusChanged += (s, isOnline) => { Printer_OnlineStatusChanged(printer, isOnline); };
         MaintainedList.Add(printer);
 
         if (!printer.IsOnline) { return; }
@@ -222,7 +222,7 @@ namespace SolleLor.Application.ViewModel
       }
       catch (Exception ex)
       {
-        Trace.Error(ExceptionMessage.Handled(ex, $"Unexpected exception when adding printer."));
+        Trace.Error(ExceptionMessage.Handled(ex, "Unexpected exception when adding printer."));
       }
     }
 
@@ -235,7 +235,7 @@ namespace SolleLor.Application.ViewModel
       }
       catch (Exception ex)
       {
-        Trace.Error(ExceptionMessage.Handled(ex, $"Unexpected exception when removing printer."));
+        Trace.Error(ExceptionMessage.Handled(ex, "Unexpected exception when removing printer."));
       }
     }
 
@@ -274,7 +274,7 @@ namespace SolleLor.Application.ViewModel
       }
       catch (Exception ex)
       {
-        Trace.Error(ExceptionMessage.Handled(ex, $"Unexpected exception when starting the static IP setup."));
+        Trace.Error(ExceptionMessage.Handled(ex, "Unexpected exception when starting the static IP setup."));
         RefreshPolling.Start();
       }
     }

@@ -14,7 +14,7 @@ namespace SolleLor.Application.ViewModel
         {
             // Several titles share one name. Both PTCreate editions show "PTCreate", and every
             // updater title shows "Updater".
-            var sTitle = title switch
+            return title switch
             {
                 SoftwareTitle.Fennovex_PrintHub => "IColor PrintHub",
                 SoftwareTitle.Syranex_PrintHub => "Syranex PrintHub",
@@ -31,12 +31,11 @@ namespace SolleLor.Application.ViewModel
 
                 _ => title.ToString()
             };
-            return sTitle;
         }
         public static string GetPrinterName(PrinterModel model)
         {
             // SignatureSlide and SignatureReBlue display the same name.
-            var pTitle = model switch
+            return model switch
             {
                 PrinterModel.SignatureAutoloader => "Signature Autoloader",
                 PrinterModel.SignatureAutoloaderEVO => "Signature Autoloader EVO",
@@ -49,12 +48,11 @@ namespace SolleLor.Application.ViewModel
                 PrinterModel.Scanner => "Datalogic Scanner",
                 _ => model.ToString()
             };
-            return pTitle;
         }
         public static string GetSoftwareDescription(SoftwareTitle title)
         {
             // Unmatched titles get an empty string, not the enum name.
-            var sTitle = title switch
+            return title switch
             {
                 SoftwareTitle.ICPrintHub or SoftwareTitle.Fennovex_PrintHub or SoftwareTitle.Syranex_PrintHub => PrintHubString("PrintHub"),
                 SoftwareTitle.HT_PrintManage => PrintHubString("PrintManage"),
@@ -70,8 +68,6 @@ namespace SolleLor.Application.ViewModel
                 SoftwareTitle.ICCustomCut => Strings.CustomCutDescription_Text,
                 _ => ""
             };
-
-            return sTitle;
 
             string UpdaterString()
             {

@@ -5,7 +5,7 @@ using Torlafen.Print;
 namespace SolleLor.Application.ViewModel.ViewModels
 {
     /// <summary>
-    /// SelectedPTCreateVersion is the only settable member. GetInstalledPrintersAsync yields one
+    /// SelectedPTCreateVersion is the only settable member. GetInstalledPrinterAsync yields one
     /// printer, not a collection.
     /// </summary>
     public interface IPrinterInstallationInfo
@@ -18,7 +18,7 @@ namespace SolleLor.Application.ViewModel.ViewModels
         IRegistration<ITorlafenPrinter> Registration { get; }
         PTCreateVersion SelectedPTCreateVersion { get; set; }
         IEnumerable<IInstallationInfo> PostPrinterComponents { get; }
-        Task<ITorlafenPrinter> GetInstalledPrintersAsync();
+        Task<ITorlafenPrinter> GetInstalledPrinterAsync();
         bool ShouldInstallTitle(SoftwareTitle title);
     }
 }
