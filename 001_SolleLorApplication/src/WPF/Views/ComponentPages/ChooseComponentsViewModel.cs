@@ -17,7 +17,7 @@ namespace SolleLor.Application.WPF.Views.ComponentPages
     /// </summary>
     public class ChooseComponentsViewModel : ViewModelBase, ISelectComponentsForPrinter, IDisposable
     {
-        #region Constructior
+        #region Constructors
 
         public ChooseComponentsViewModel(IPrinterInstallationInfo installationInfo, ITrace trace, INavigatePages pages)
         {
@@ -99,7 +99,7 @@ namespace SolleLor.Application.WPF.Views.ComponentPages
 
         #endregion
 
-        #region "Properties
+        #region Properties
 
         public ICommand ConfirmInstallationCommand { get; }
 

@@ -50,10 +50,7 @@ namespace SolleLor.Application.WPF.Views.ComponentPages
             }
 
             // The more-info link is hidden only for the ja-JP culture.
-            if (System.Globalization.CultureInfo.CurrentCulture.Name == "ja-JP")
-                ShowMoreInfoLink = false;
-            else
-                ShowMoreInfoLink = true;
+            ShowMoreInfoLink = CultureInfo.CurrentCulture.Name != "ja-JP";
 
             ReturnToChooseComponentsCommand = new RelayCommand(obj => Return());
             ContinueToInstallCommand = new RelayCommand(obj => Continue());

@@ -39,9 +39,9 @@ namespace SolleLor.Application.WPF.Views.CreateOfflineInstaller
             var assemblyName = typeof(OfflineInstallerOptionsVM).Assembly.GetName();
             var version = assemblyName.Version;
             var assemblyFilename = Path.GetFileNameWithoutExtension(assemblyName.CodeBase);
-            var suffix = $"{assemblyFilename}.{version}.Offline";
+            var folderName = $"{assemblyFilename}.{version}.Offline";
             var folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-            TargetFilepath = Path.Combine(folderPath, suffix);
+            TargetFilepath = Path.Combine(folderPath, folderName);
         }
 
         #region Immutable properties

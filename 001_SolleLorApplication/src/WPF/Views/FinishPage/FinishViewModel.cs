@@ -71,42 +71,42 @@ namespace SolleLor.Application.WPF.Views.FinishPage
     private static IEnumerable<SoftwareInformation> 
       GetFilteredSoftwareComponents(IPrinterInstallationInfo info)
     {
-      SoftwareInformation pt9200 = null;
-      SoftwareInformation pt8100 = null;
+      SoftwareInformation powerTouch9200 = null;
+      SoftwareInformation easyPrint = null;
       IList<SoftwareInformation> list = new List<SoftwareInformation>();
       foreach (var c in info.PostPrinterComponents.OfType<SoftwareInformation>())
       {
         if (c.Title == SoftwareTitle.PowerTouchCreate9200)
-          pt9200 = c;
+          powerTouch9200 = c;
         else if (c.Title == SoftwareTitle.EasyPrint)
-          pt8100 = c;
+          easyPrint = c;
         else
           list.Add(c);
       }
       
       // If the manifest lacks either edition, neither one is listed, even when the other is
       // present and installed.
-      if (pt9200 == null || pt8100 == null)
+      if (powerTouch9200 == null || easyPrint == null)
         return list;
 
-      var ptEasyVersion = pt9200.GetInstalledVersion();
-      var pt9200Version = pt8100.GetInstalledVersion();
+      var powerTouch9200Version = powerTouch9200.GetInstalledVersion();
+      var easyPrintVersion = easyPrint.GetInstalledVersion();
       
       // The selected edition is listed when installed. Otherwise the other edition is listed if
       // installed, so at most one appears.
       if (info.SelectedPTCreateVersion == PTCreateVersion.PowerTouch9200)
       {
-        if (ptEasyVersion != null)
-          list.Add(pt9200);
-        else if (pt9200Version != null)
-          list.Add(pt8100);
+        if (powerTouch9200Version != null)
+          list.Add(powerTouch9200);
+        else if (easyPrintVersion != null)
+          list.Add(easyPrint);
       }
       else
       {
-        if (pt9200Version != null)
-          list.Add(pt8100);
-        else if (ptEasyVersion != null)
-          list.Add(pt9200);
+        if (easyPrintVersion != null)
+          list.Add(easyPrint);
+        else if (powerTouch9200Version != null)
+          list.Add(powerTouch9200);
       }
         
       return list;

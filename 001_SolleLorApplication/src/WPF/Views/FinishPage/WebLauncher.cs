@@ -9,17 +9,17 @@ namespace SolleLor.Application.WPF.Views.FinishPage
     /// <summary>
     /// Launch the web browser at the given location
     /// </summary>
-    public static void OpenUrl(Uri Url, ITrace Trace)
+    public static void OpenUrl(Uri url, ITrace trace)
     {
-      Trace.Info("Browsing to web location. [Url: "+ Url.AbsoluteUri + "]");
+      trace.Info("Browsing to web location. [Url: "+ url.AbsoluteUri + "]");
       // Unlike SoftwareLauncher, a null from Process.Start is only logged here, never thrown.
-      if (Process.Start(Url.AbsoluteUri) == null)
+      if (Process.Start(url.AbsoluteUri) == null)
       {
-        Trace.Warning("Could not launch web location. [Url: " + Url.AbsoluteUri + "]");
+        trace.Warning("Could not launch web location. [Url: " + url.AbsoluteUri + "]");
       }
       else
       {
-        Trace.Info("Web location launched successfully. [Url: " + Url.AbsoluteUri + "]");
+        trace.Info("Web location launched successfully. [Url: " + url.AbsoluteUri + "]");
       }
     }
   }

@@ -27,7 +27,7 @@ namespace SolleLor.Application.WPF.Views.InstallPages
   /// </summary>
   public class InstallComponentsViewModel : ViewModelBase
   {
-    private IEnumerable<IInstallAndVerify> _installerCollection;
+    private IEnumerable<IInstallAndVerify> _postPrinterInstallers;
     private IInstallAndVerify _selectedInstaller;
 
     public InstallComponentsViewModel(
@@ -52,7 +52,7 @@ namespace SolleLor.Application.WPF.Views.InstallPages
       // state.
       PostPrinterInstallers = Info.PostPrinterComponents.Where(FilterUnselectedPTCreate)
         .Where(s => s.ShouldInstall)
-        .Select(ParseVM)
+        .Select(CreateInstallerVM)
         .ToList();
       AllInstallers = new List<IInstallAndVerify>();
       if (DriverInstaller != null)
@@ -76,7 +76,7 @@ namespace SolleLor.Application.WPF.Views.InstallPages
     /// Any entry type without a case here throws, so each new installation info type needs its own
     /// view model mapping.
     /// </summary>
-    private IInstallAndVerify ParseVM(IInstallationInfo installInfo)
+    private IInstallAndVerify CreateInstallerVM(IInstallationInfo installInfo)
     {
       switch (installInfo)
       {
@@ -118,16 +118,16 @@ namespace SolleLor.Application.WPF.Views.InstallPages
 
     public IEnumerable<IInstallAndVerify> PostPrinterInstallers
     {
-      get => _installerCollection;
+      get => _postPrinterInstallers;
       set
       {
-        _installerCollection = value;
+        _postPrinterInstallers = value;
         OnPropertyChanged(nameof(PostPrinterInstallers));
       }
     }
 
     public bool SoftwareInstallSuccess => PostPrinterInstallers.All(s => s.IsVerified);
-    private bool CurrentSequence { get; set; }
+    private bool IsDriverSequence { get; set; }
     private bool Installing { get; set; }
     private CancellationTokenSource TokenSource { get; set; }
 
@@ -252,7 +252,7 @@ namespace SolleLor.Application.WPF.Views.InstallPages
     /// </summary>
     private bool FilterUnselectedPTCreate(IInstallationInfo info)
     {
-      if (info is SoftwareInformation s == false)
+      if (info is not SoftwareInformation s)
         return true;
 
       if (s.Title == SoftwareTitle.EasyPrint && Info.SelectedPTCreateVersion != PTCreateVersion.Easy)
@@ -265,18 +265,18 @@ namespace SolleLor.Application.WPF.Views.InstallPages
     }
 
     /// <summary>
-    /// CurrentSequence is true when the driver ran last. Only that run's results decide whether
+    /// IsDriverSequence is true when the driver ran last. Only that run's results decide whether
     /// retry is offered.
     /// </summary>
     private bool HasSequenceFailed() =>
-      CurrentSequence ? DriverInstaller.IsVerified == false : SoftwareInstallSuccess == false;
+      IsDriverSequence ? DriverInstaller.IsVerified == false : SoftwareInstallSuccess == false;
 
     private void InstallationFinished() =>
       PageNavigator.NextPage(PageNavigator.PeekNextPage == InstallerPage.Finish);
 
     private async Task<bool> RetryAsync()
     {
-      if (CurrentSequence)
+      if (IsDriverSequence)
         return await InstallDriver();
       return await InstallSoftware();
     }
@@ -287,7 +287,7 @@ namespace SolleLor.Application.WPF.Views.InstallPages
     /// </summary>
     private void SetSequence(bool isDriver)
     {
-      CurrentSequence = isDriver;
+      IsDriverSequence = isDriver;
       if (DriverInstaller != null)
         DriverInstaller.IsRunningInSequence = isDriver;
       foreach (var s in PostPrinterInstallers) 

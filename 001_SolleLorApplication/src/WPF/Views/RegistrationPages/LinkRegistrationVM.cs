@@ -144,7 +144,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
 
         private void CancelSerialNumberPolling()
         {
-            Trace.Info($"Cancelling serial number polling.");
+            Trace.Info("Cancelling serial number polling.");
             SerialNumberThreadCancelTokenSource?.Cancel();
             SerialNumberThreadCancelTokenSource = null;
         }

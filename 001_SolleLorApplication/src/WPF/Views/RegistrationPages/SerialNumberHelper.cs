@@ -75,17 +75,10 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
             trace.Info("Polling for Serial number");
             while (!token.IsCancellationRequested)
             {
-                try
-                {
-                    // The one-second wait comes before each attempt, so the first read happens
-                    // after a second. Cancellation during the wait ends the loop with
-                    // TaskCanceledException.
-                    await Task.Delay(TimeSpan.FromSeconds(1), token);
-                }
-                catch (TaskCanceledException)
-                {
-                    throw;
-                }
+                // The one-second wait comes before each attempt, so the first read happens
+                // after a second. Cancellation during the wait ends the loop with
+                // TaskCanceledException.
+                await Task.Delay(TimeSpan.FromSeconds(1), token);
                 // go find printer in collection that we are currently registering
                 var printer = await GetFirstPrinter(collection, trace);
                 if (printer != null)

@@ -131,7 +131,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
 
         private void CancelSerialNumberPolling()
         {
-            Trace.Info($"Cancelling serial number polling.");
+            Trace.Info("Cancelling serial number polling.");
             SerialNumberThreadCancelTokenSource?.Cancel();
             // Set to null so that a second cancel does nothing.
             SerialNumberThreadCancelTokenSource = null;

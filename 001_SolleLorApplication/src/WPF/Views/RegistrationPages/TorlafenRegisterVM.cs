@@ -141,7 +141,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
 
             // The using declaration keeps the file open until the method returns, which is after
             // parsing and logging.
-            using var fileStream = System.IO.File.Open((string)package, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
+            using var fileStream = System.IO.File.Open(package, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
 
             var families = selectionGetter.GetProductFamilySelection(fileStream);
             // The log text is shaped like "FamA<M1, M2>, FamB<M3>".
@@ -163,7 +163,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
         /// </summary>
         private void SkipRegistration(object obj)
         {
-            Trace.Info($"Skipping Registration but Serial number is still polling, cancel polling now.");
+            Trace.Info("Skipping Registration but Serial number is still polling, cancel polling now.");
 
             TorlafenRegistrationBuilder?.CancelSerialNumberPollingCommand.Execute(null);
 
@@ -178,7 +178,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
                 return false;
             }
 
-            Trace.Info($"Start building Zoho Registration.");
+            Trace.Info("Start building Zoho Registration.");
 
             var productReg = TorlafenZohoApplications.ProductRegistrations;
             var form = productReg.RegistrationDetailsForm;
@@ -200,13 +200,13 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
         {
             if (TorlafenRegistrationBuilder == null)
             {
-                Trace.Info($"No registration builder found.");
+                Trace.Info("No registration builder found.");
                 return false;
             }
 
-            var SuccessfulAttempt = await this.TorlafenRegistrationBuilder.SubmitRegistration(arg);
+            var successfulAttempt = await this.TorlafenRegistrationBuilder.SubmitRegistration(arg);
 
-            if (!SuccessfulAttempt)
+            if (!successfulAttempt)
             {
                 // A failed submit returns to the required-fields page. A successful one moves to
                 // the next page.
@@ -214,11 +214,11 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
             }
             else
             {
-                Trace.Info($"Registration submitted successfully. Continuing to final page.");
+                Trace.Info("Registration submitted successfully. Continuing to final page.");
                 PageNavigator.NextPage(false);
             }
 
-            return SuccessfulAttempt;
+            return successfulAttempt;
         }
     }
 }

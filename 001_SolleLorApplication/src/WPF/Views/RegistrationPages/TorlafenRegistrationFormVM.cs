@@ -154,7 +154,7 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
         public StringZohoFormElement SerialNumber { get; }
         public StringZohoFormElement Title { get; }
 
-        public async Task<bool> SubmitRegistration(object a)
+        public async Task<bool> SubmitRegistration(object arg)
         {
             Trace.Info("Submitting Zoho Registration");
             try
@@ -166,16 +166,15 @@ namespace SolleLor.Application.WPF.Views.RegistrationPages
                     return true;
                 }
 
-                var registrationiVM = this;
                 // Reflection picks up every public property typed as ZohoFormElement or a
                 // subclass, so a new form field gets checked without being listed here.
-                var properties = registrationiVM.GetType().GetProperties()
+                var properties = GetType().GetProperties()
                     // Get public properties that are form elements and check them for errors.
                     .Where(p => p.PropertyType.IsSubclassOf(typeof(ZohoFormElement)) || p.PropertyType.IsEquivalentTo(typeof(ZohoFormElement)));
 
                 foreach (var property in properties)
                 {
-                    var value = (ZohoFormElement)property.GetValue(registrationiVM);
+                    var value = (ZohoFormElement)property.GetValue(this);
                     // Fields are only checked after a failed submit; this sets HasErrors and
                     // ErrorValue for the UI to show.
                     value.CheckErrors();

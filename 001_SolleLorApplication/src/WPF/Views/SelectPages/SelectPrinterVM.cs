@@ -152,15 +152,15 @@ namespace SolleLor.Application.WPF.Views.SelectPages
         public bool IsSinglePrinter => PrinterSelection.Count() == 1;
         public IEnumerable<SelectedPrinterRecord> PrinterSelection { get; }
 
-        private SelectedPrinterRecord _selectedPrinter;
+        private SelectedPrinterRecord _selectedLogo;
         public SelectedPrinterRecord SelectedLogo
         {
-            get => _selectedPrinter;
+            get => _selectedLogo;
             set
             {
                 // SetProperty returns false for an equal value, so picking the same model again
                 // raises nothing.
-                if (SetProperty(ref _selectedPrinter, value))
+                if (SetProperty(ref _selectedLogo, value))
                 {
                     OnPropertyChanged(nameof(SelectedPrinter));
                     ConfirmSelectionCommand.NotifyCanExecuteChanged();
