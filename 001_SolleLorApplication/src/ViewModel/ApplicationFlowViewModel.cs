@@ -482,7 +482,7 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 }
 
                 CurrentPage = SelectPrinter;
-                break; //end case 'PageSelect'
+                break; //end case 'Select'
 
             case InstallerPage.Setup:
                 //only change if model changes or if the manifest was freshly reloaded
@@ -495,7 +495,7 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 }
 
                 CurrentPage = SetupPrinter;
-                break; //end case 'PageSetup'
+                break; //end case 'Setup'
 
             case InstallerPage.MissingConnection:
                 // A new missing-connection page is built on every visit, pointing at a fresh
@@ -527,7 +527,7 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 }
 
                 CurrentPage = ChooseComponents;
-                break; //end case 'PageChoose'
+                break; //end case 'Choose'
 
             case InstallerPage.PTCreateLicense:
                 CurrentPage = GetPTCreateSelectionPage(resetViewModel);
@@ -538,7 +538,7 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 // The driver install starts as soon as the page is entered, and again on each
                 // entry. Its task is stored, not awaited.
                 InstallationTask = InstallComponents.InstallDriver();
-                break; //end case 'PageInstall'
+                break; //end case 'InstallDriver'
 
             case InstallerPage.SelectConnectionType:
                 CurrentPage = GetSelectConnectionTypePage();
@@ -563,7 +563,7 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 CurrentPage = GetInstallPage(resetViewModel);
                 InstallationTask =
                     InstallComponents.InstallSoftware();
-                break; //end case 'PageInstall'
+                break; //end case 'InstallSoftware'
             case InstallerPage.Register:
                 CurrentPage = GetRegistrationPage(resetViewModel);
                 break;
@@ -577,7 +577,7 @@ public class ApplicationFlowViewModel : ViewModelBase, INavigatePages
                 break;
             case InstallerPage.Finish:
                 CurrentPage = GetFinishPage(resetViewModel);
-                break; //end case 'PageFinish'
+                break; //end case 'Finish'
         } //end switch (CurrentPageEnum)
 
         (CurrentPage as IPageViewModel)?.OnNavigateTo();
